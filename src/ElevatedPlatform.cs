@@ -1,0 +1,24 @@
+using UnityEngine;
+
+///
+/// ElevatedPlatform
+/// 
+/// 
+public class ElevatedPlatform : CollideableBase
+{
+    /////////////////////////////////////////////////////////////////////////////////////////////////////
+
+	public ElevatedPlatform()
+    {
+	}
+
+    /////////////////////////////////////////////////////////////////////////////////////////////////////
+
+    public override CollideableType Type
+    {
+        get
+        {
+            return CollideableType.OBJECT_ELEVATED_PLATFORM;
+        }
+    }
+}

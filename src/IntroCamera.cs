@@ -1,0 +1,85 @@
+using UnityEngine;
+
+///
+/// IntroCamera
+/// 
+/// 
+public class IntroCamera : MonoBehaviour
+{
+    /////////////////////////////////////////////////////////////////////////////////////////////////////
+
+    public IntroCamera()
+    {
+    }
+
+    ///
+    /// Awake callback override
+    /// 
+    private void Awake()
+    {
+        // Off by default; this camera renders only during an INTRO_SLIDE outro.
+        camera.enabled = false;
+    }
+
+    ///
+    /// OnEnable callback override
+    /// 
+    private void OnEnable()
+    {
+        // Level initialize, start and outro end all disable the camera, so it never stays on past
+        // the outro.
+        EventManager.OnLevelInitialized += HandleLevelInitialized;
+        EventManager.OnLevelStarted += HandleLevelStarted;
+        EventManager.OnLevelOutroStarted += HandleLevelOutroStarted;
+        EventManager.OnLevelOutroEnded += HandleLevelOutroEnded;
+    }
+
+    ///
+    /// OnDisable callback override
+    /// 
+    private void OnDisable()
+    {
+        EventManager.OnLevelInitialized -= HandleLevelInitialized;
+        EventManager.OnLevelStarted -= HandleLevelStarted;
+        EventManager.OnLevelOutroStarted -= HandleLevelOutroStarted;
+        EventManager.OnLevelOutroEnded -= HandleLevelOutroEnded;
+    }
+
+    /////////////////////////////////////////////////////////////////////////////////////////////////////
+
+    ///
+    /// HandleLevelStarted method
+    /// 
+    private void HandleLevelStarted(Level level)
+    {
+        camera.enabled = false;
+    }
+
+    ///
+    /// HandleLevelInitialized method
+    /// 
+    private void HandleLevelInitialized(Level level)
+    {
+        camera.enabled = false;
+    }
+
+    ///
+    /// HandleLevelOutroStarted method
+    /// 
+    private void HandleLevelOutroStarted(Level level)
+    {
+        // Other conclusion types leave this camera off.
+        if (level.Conclusion == Level.ConclusionType.INTRO_SLIDE)
+        {
+            camera.enabled = true;
+        }
+    }
+
+    ///
+    /// HandleLevelOutroEnded method
+    /// 
+    private void HandleLevelOutroEnded(Level level)
+    {
+        camera.enabled = false;
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker component; PlayHavenController finds these buttons by type to hide them.
+/// </summary>
+public class PlayHavenButton : MonoBehaviour
+{
+}
