@@ -27,6 +27,9 @@ public enum CollideableType {
     BREAKABLE_CRYSTAL,
 
     UNDEFINED,
+
+    // Sentinel that matches no collideable
+    NONE,
 }
 
 public enum CollideableVariant {

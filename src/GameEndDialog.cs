@@ -148,7 +148,7 @@ public class GameEndDialog : MonoBehaviour, IDialog
 		m_labelTitle.text = m_level.LevelName;
 
 		// Next button.
-		if (m_level.Conclusion == Level.LevelConclusion.WIN ||
+		if (m_level.Conclusion == LevelConclusion.WIN ||
 		    WorldManager.GetLevelDataByPath(m_level.LevelPath).LockState == LevelLockState.COMPLETE)
 		{
 			// Next is enabled on a win, or when the level was already completed before.
@@ -278,7 +278,7 @@ public class GameEndDialog : MonoBehaviour, IDialog
 			{
 				// Only a win plays the star sequence, after OBJECTIVES_DELAY; otherwise the dialog
 				// goes straight to VISIBLE.
-				if (m_level.Conclusion == Level.LevelConclusion.WIN)
+				if (m_level.Conclusion == LevelConclusion.WIN)
 				{
 					SetState(State.DELAY);
 				}

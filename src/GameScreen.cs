@@ -310,12 +310,12 @@ public class GameScreen : MenuScreen
                     // COMPLETE, and a next level exists. Aborted with no next level goes to world
                     // selection. Anything else, such as a failed level not yet complete, restarts
                     // it.
-                    if ((m_level.Conclusion == Level.LevelConclusion.Aborted ||
+                    if ((m_level.Conclusion == LevelConclusion.ABORT ||
                         WorldManager.GetLevelDataByPath(m_level.LevelPath).LockState == LevelLockState.COMPLETE) &&
                         m_level.HasNextLevel) {
                         m_exitAction = ExitAction.NEXT_LEVEL;
                         SetState(State.EXIT);
-                    } else if (m_level.Conclusion == Level.LevelConclusion.Aborted && !m_level.HasNextLevel) {
+                    } else if (m_level.Conclusion == LevelConclusion.ABORT && !m_level.HasNextLevel) {
                         m_exitAction = ExitAction.BACK_TO_WORLD_SELECTION;
                         SetState(State.EXIT);
                     } else {

@@ -63,6 +63,10 @@ public class InputManager : MonoBehaviour
 			EventManager.RaiseInputEvent(InputAction.SLIDE);
 			ResetInput();
 		}
+		else if (TapGesture.Tap == TapGesture.TapMode.DOUBLE_TAP)
+		{
+			EventManager.RaiseInputEvent(InputAction.ACTIVATE);
+		}
 	}
 
 	private void ResetInput()

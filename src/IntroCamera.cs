@@ -17,7 +17,7 @@ public class IntroCamera : MonoBehaviour
     /// 
     private void Awake()
     {
-        // Off by default; this camera renders only during an INTRO_SLIDE outro.
+        // Off by default; no outro turns it on.
         camera.enabled = false;
     }
 
@@ -68,11 +68,7 @@ public class IntroCamera : MonoBehaviour
     /// 
     private void HandleLevelOutroStarted(Level level)
     {
-        // Other conclusion types leave this camera off.
-        if (level.Conclusion == Level.ConclusionType.INTRO_SLIDE)
-        {
-            camera.enabled = true;
-        }
+        // No level conclusion is an intro slide, so every outro leaves this camera off.
     }
 
     ///

@@ -37,7 +37,7 @@ public class Level : MonoBehaviour
 	private LevelGenerator m_generator;
 	private Player m_player;
 	private ValueGradient m_speed;
-	private LevelConclusion m_conclusion;
+	private global::LevelConclusion m_conclusion;
 
 	// Level Status Information
 	private Chunk m_lastActiveChunk;
@@ -98,7 +98,7 @@ public class Level : MonoBehaviour
 		get { return m_speed; }
 	}
 	
-	public LevelConclusion Conclusion 
+	public global::LevelConclusion Conclusion 
 	{ 
 		get { return m_conclusion; }
 	}
@@ -253,12 +253,12 @@ public class Level : MonoBehaviour
 				// OUTRO_LOSE.
 				if (TestWinConditions()) 
 				{
-					m_conclusion = LevelConclusion.WIN;
+					m_conclusion = global::LevelConclusion.WIN;
 					SetState(State.OUTRO_WIN);
 				}
 				if (TestLoseConditions()) 
 				{
-					m_conclusion = LevelConclusion.LOSE;
+					m_conclusion = global::LevelConclusion.LOSE;
 					SetState(State.OUTRO_LOSE);
 				}
 				break;
@@ -499,7 +499,7 @@ public class Level : MonoBehaviour
 		// time scale is 0, are ignored.
 		if (m_state == State.INGAME)
 		{
-			m_conclusion = LevelConclusion.CRASH;
+			m_conclusion = global::LevelConclusion.CRASH;
 			
 			if (m_player.HasItem(PickupTypes.LIFEORB))
 			{
@@ -586,7 +586,7 @@ public class Level : MonoBehaviour
 	public void Abort()
 	{
 		// This only records the conclusion. The state and the outro sequence are left unchanged.
-		m_conclusion = LevelConclusion.ABORT;
+		m_conclusion = global::LevelConclusion.ABORT;
 	}
 	
 	// called from player.cs

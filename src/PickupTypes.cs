@@ -14,4 +14,8 @@ public enum PickupTypes {
 
     // Generic because not placeable in a path, tied to an achievement
     BADGE,
+
+    // Sentinels that match no pickup
+    NONE,
+    ERROR,
 }

@@ -11,4 +11,7 @@ public enum PlayerCharacterActions {
     SLIDE,
     DROP,
     STUMBLE,
+
+    // Sentinel that matches no action
+    ERROR,
 }

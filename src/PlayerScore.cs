@@ -103,6 +103,7 @@ public class PlayerScore {
 				m_baseGemValueMultiplier = DEFAULT_GEM_VALUE_MULTIPLIER;
 			}
 		}
+		ResetRunScore();
 		return true;
 	}
 	
