@@ -173,9 +173,9 @@ public class AnalyticsManager : MonoBehaviour {
 	private void HandleStoreTransactionEnded( bool success, IAPProduct product ) {
 		ReportEvent( ANALYTICS_EVENT_PURCHASE_ENDED, 
 			"success", success, 
-			"product", product.productId, 
-			"price", product.price, 
-			"currency", product.currency
+			"product", product != null ? product.productId : string.Empty, 
+			"price", product != null ? product.price : string.Empty, 
+			"currency", product != null ? product.currency : string.Empty
 		);
 	}
 

@@ -34,6 +34,9 @@ public class ChartboostHandler : BaseAdProvider {
 	//--------------------------------------------------------------------------------
 
 	public override void ShowAd(string name) {
+		string tag;
+		if ( !m_screenShowTags.TryGetValue(name, out tag) ) m_screenHideTags.TryGetValue(name, out tag);
+		ChartboostAds.ShowInterstitial(tag, OnShowInterstitial, OnFailToLoadInterstitial);
 	}
 
 	/// <summary>
@@ -72,8 +75,10 @@ public class ChartboostHandler : BaseAdProvider {
 	//--------------------------------------------------------------------------------
 
 	private void OnFailToLoadInterstitial( string message ) {
+		Debug.Log("Chartboost failed to load interstitial " + message);
 	}
 
 	private void OnShowInterstitial( string message ) {
+		Debug.Log("Chartboost showed interstitial " + message);
 	}
 }

@@ -41,6 +41,7 @@ public class GameOpsManager : MonoBehaviour {
 	//--------------------------------------------------------------------------------
 	
 	private void ShowUpdateRequired() {
+		NativeAlert.Show( m_versionValidator.UpdateTitle, m_versionValidator.UpdateMessage );
 	}
 	
 	/// <summary>

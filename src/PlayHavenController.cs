@@ -46,7 +46,7 @@ public class PlayHavenController : MonoBehaviour
 
 	void ShowMoreGames()
 	{
-		
+		MoreGames.ShowPlacement(MORE_GAMES_PLACEMENT);
 	}
 
 	void HandleMenuButtonPressed(MenuScreen screen, string buttonName)

@@ -108,8 +108,8 @@ public class StoreManager: MonoBehaviour
 		DontDestroyOnLoad(gameObject);
 		m_instance = this;
 
-		// Goes straight to READY, so the fetch states run only when set elsewhere.
-		SetInitState(InitState.READY);
+		// Billing init, then waiting for the game data, then the product fetch lead to READY.
+		SetInitState(InitState.INITIALIZING_BILLING);
 
 	}
 	
@@ -173,12 +173,18 @@ public class StoreManager: MonoBehaviour
 			m_products = new List<IAPProduct>();
 			break;
 		
+		case InitState.INITIALIZING_BILLING:
+			Billing.Init(ANDROID_PUBLIC_KEY, supported => SetInitState(supported ? InitState.WAITING_FOR_DATA : InitState.READY));
+			break;
+		
 		case InitState.FETCHING_PRODUCTS:
+			Billing.RequestProducts(ANDROID_PRODUCT_IDS, HandleProductDataRecieved);
 			break;
 		
 		case InitState.RESTORING_PURCHASES:
 			// Restoring falls straight through to READY; this recursive call resets the timer
 			// again.
+			Billing.Restore(HandlePurchaseRestored);
 			SetInitState(InitState.READY);
 		
 			break;
@@ -291,7 +297,7 @@ public class StoreManager: MonoBehaviour
 	{
 		Debug.Log("[STORE] Restore purchases requested");
 
-		Debug.Log("[STORE] Restore purchases only available on iOS");
+		if (Ready) m_instance.SetInitState(InitState.RESTORING_PURCHASES);
 	}
 	
 	public static void Purchase(string productId)
@@ -322,6 +328,8 @@ public class StoreManager: MonoBehaviour
 			return;
 		}
 
+		m_instance.SetInitState(InitState.PURCHASING);
+		Billing.Purchase(productId, m_instance.HandlePurchaseComplete);
 	}
 	
 	public void ConsumeAllProducts()

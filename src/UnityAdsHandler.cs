@@ -16,6 +16,7 @@ public class UnityAdsHandler : BaseAdProvider
         // FromJSON adds to these tables, so it must run after Awake.
         m_screenShowTags = new Dictionary<string, string>();
         m_screenHideTags = new Dictionary<string, string>();
+        UnityAds.FetchCampaigns(gameObject);
     }
 
     /// <summary>
@@ -23,6 +24,9 @@ public class UnityAdsHandler : BaseAdProvider
     /// </summary>
     public override void ShowAd(string name)
     {
+        string tag;
+        if (!m_screenShowTags.TryGetValue(name, out tag)) m_screenHideTags.TryGetValue(name, out tag);
+        if (m_hasCampaigns && tag != null) UnityAds.ShowZone(tag);
     }
 
     /// <summary>

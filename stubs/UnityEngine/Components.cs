@@ -292,10 +292,19 @@ namespace UnityEngine
         StopAll = 4,
     }
 
+    public enum WrapMode
+    {
+        Default = 0,
+        Once = 1,
+        Loop = 2,
+    }
+
     public class AnimationClip : Object
     {
         /// <summary>Seconds the clip plays for.</summary>
         public float length;
+        /// <summary>A looping clip plays until it is stopped or another clip plays.</summary>
+        public WrapMode wrapMode;
     }
 
     /// <summary>Named clips play for their length in game time; a clip it does not hold ends at once.</summary>
@@ -309,9 +318,14 @@ namespace UnityEngine
         }
 
         [SerializeField] internal List<Entry> m_clips = new List<Entry>();
+        /// <summary>The default clip, played by Play() and, with playAutomatically, when the object becomes active.</summary>
+        public AnimationClip clip;
+        public bool playAutomatically = true;
+        internal bool m_autoPlayed;
         private string m_current;
         private float m_start;
         private float m_length;
+        private bool m_loop;
 
         public void AddClip(AnimationClip clip, string newName)
         {
@@ -322,10 +336,15 @@ namespace UnityEngine
         /// <summary>The clip playing now, or null.</summary>
         public string playing { get { return isPlaying ? m_current : null; } }
 
-        public bool isPlaying { get { return m_current != null && Time.time - m_start < m_length; } }
+        public bool isPlaying { get { return m_current != null && (m_loop || Time.time - m_start < m_length); } }
 
-        /// <summary>Plays the first clip.</summary>
-        public bool Play() { return m_clips.Count > 0 && Play(m_clips[0].name); }
+        /// <summary>Plays the default clip, or the first one.</summary>
+        public bool Play()
+        {
+            Entry entry = m_clips.Find(e => clip != null && e.clip == clip);
+            if (entry == null && m_clips.Count > 0) entry = m_clips[0];
+            return entry != null && Play(entry.name);
+        }
 
         public bool Play(string animation)
         {
@@ -333,6 +352,7 @@ namespace UnityEngine
             m_current = animation;
             m_start = Time.time;
             m_length = entry != null && entry.clip != null ? entry.clip.length : 0f;
+            m_loop = entry != null && entry.clip != null && entry.clip.wrapMode == WrapMode.Loop;
             return entry != null;
         }
 

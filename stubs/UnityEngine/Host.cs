@@ -278,10 +278,23 @@ namespace UnityEngine
 
         internal static void RefreshTree(GameObject root)
         {
-            foreach (GameObject go in Subtree(root))
+            List<GameObject> tree = Subtree(root);
+            foreach (GameObject go in tree)
+            {
+                foreach (Component c in go.m_components.ToArray()) AutoPlay(c as Animation);
+            }
+            foreach (GameObject go in tree)
             {
                 foreach (Component c in go.m_components.ToArray()) RefreshComponent(c);
             }
+        }
+
+        /// <summary>An animation with playAutomatically starts its default clip the first time it is active, before the scripts awake.</summary>
+        private static void AutoPlay(Animation animation)
+        {
+            if (animation == null || animation.m_autoPlayed || !animation.enabled || !animation.gameObject.activeInHierarchy) return;
+            animation.m_autoPlayed = true;
+            if (animation.playAutomatically && animation.clip != null) animation.Play();
         }
 
         internal static void QueueDestroy(Object obj)
