@@ -215,6 +215,7 @@ namespace UnityEngine
         internal static Component Attach(GameObject go, Type type)
         {
             Component c = (Component)Activator.CreateInstance(type, true);
+            FillSerializedDefaults(c, type, typeof(Component));
             c.m_gameObject = go;
             c.m_order = ++s_order;
             go.m_components.Add(c);
@@ -491,6 +492,30 @@ namespace UnityEngine
             return fields;
         }
 
+        /// <summary>As the engine's serializer does, no serialized string, array, list or serializable class is left null.</summary>
+        private static void FillSerializedDefaults(object target, Type type, Type stop)
+        {
+            foreach (FieldInfo field in SerializedFields(type, stop))
+            {
+                if (field.GetValue(target) != null) continue;
+                Type t = field.FieldType;
+                if (t == typeof(string)) field.SetValue(target, string.Empty);
+                else if (t.IsArray) field.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if ((t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) || IsSerializableClass(t))
+                {
+                    object value = Activator.CreateInstance(t, true);
+                    if (!t.IsGenericType) FillSerializedDefaults(value, t, typeof(object));
+                    field.SetValue(target, value);
+                }
+            }
+        }
+
+        /// <summary>A class of the game's own marked [Serializable], which the engine serializes field by field.</summary>
+        private static bool IsSerializableClass(Type t)
+        {
+            return t.IsClass && !typeof(Object).IsAssignableFrom(t) && !t.FullName.StartsWith("System.") && t.IsDefined(typeof(SerializableAttribute), false);
+        }
+
         private static bool TryCopy(object value, Dictionary<Object, Object> map, out object result)
         {
             result = value;
@@ -527,7 +552,7 @@ namespace UnityEngine
                 result = list;
                 return true;
             }
-            if (type.IsDefined(typeof(SerializableAttribute), false))
+            if (IsSerializableClass(type))
             {
                 result = Activator.CreateInstance(type, true);
                 CopyFields(value, result, type, typeof(object), map);
