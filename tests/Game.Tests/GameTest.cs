@@ -31,6 +31,15 @@ public abstract class GameTest : IDisposable
         Assert.Empty(errors);
     }
 
+    /// <summary>Quits and starts again: everything is reset but the PlayerPrefs file.</summary>
+    protected void Restart()
+    {
+        Assert.Empty(Host.Exceptions);
+        Host.Reset();
+        ResetStatics();
+        Host.PrefsPath = m_prefs;
+    }
+
     private static List<KeyValuePair<FieldInfo, object>> s_initial;
 
     /// <summary>Puts every static field of the game assembly back to its first value; collections are emptied.</summary>
