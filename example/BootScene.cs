@@ -118,7 +118,8 @@ public class BootScene
         Add<TutorialHandler>(Managers);
 
         // Swipe angles are the direction of the finger's travel, from 0 to 360 degrees plus 180.
-        SwipeGesture left = Swipe(315f, 45f, true), right = Swipe(135f, 225f, false);
+        // The left range wraps past 0: with m_loopPoint an angle counts at or below min or at or above max.
+        SwipeGesture left = Swipe(45f, 315f, true), right = Swipe(135f, 225f, false);
         SwipeGesture up = Swipe(225f, 315f, false), down = Swipe(45f, 135f, false);
         Add<TapGesture>(Managers, t => { t.m_tapInterval = 0.3f; t.m_tapTimeout = 0.25f; t.m_distanceTolerance = 0.1f; });
         Add<InputManager>(Managers, i => { i.m_swipeLeft = left; i.m_swipeRight = right; i.m_swipeUp = up; i.m_swipeDown = down; });
