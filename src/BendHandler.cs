@@ -19,24 +19,6 @@ public class BendHandler : MonoBehaviour
 	private Player						m_player;
 
 
-	public bool HasPath
-	{
-		get { return m_path != null; }
-	}
-
-	/// <summary>
-	/// Bend at the player's current distance, or zero without a path or a player.
-	/// </summary>
-	public Vector3 CurrentBend
-	{
-		get
-		{
-			if (m_path == null || m_player == null) return Vector3.zero;
-			return m_path.GetValue(m_player.Distance);
-		}
-	}
-
-
 	void Awake()
 	{
 		// Looked up rather than read from Player.m_instance, which is only set once the player's

@@ -31,12 +31,6 @@ public class IntroOverlay : MonoBehaviour
 	private float m_timerSample;
 
 
-	public bool Visible
-	{
-		get { return m_state != State.HIDDEN; }
-	}
-
-
 	void Awake()
 	{
 		m_overlay = GetComponent<UISprite>();

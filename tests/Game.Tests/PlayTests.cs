@@ -77,7 +77,7 @@ public class PlayTests : GameTest
         Assert.Equal(40f, RenderSettings.fogStartDistance);
         Assert.Single(Live<GameEntity>(), e => e.name == "Skybox/SkyboxRocky(Clone)");
         Assert.True(UnityEngine.Object.FindObjectsOfType(typeof(PickupCoin)).Length >= 200);
-        Assert.False(Scenes.Find<IntroOverlay>(scene.UIRoot).Visible);
+        Assert.Equal(0f, Scenes.Find<IntroOverlay>(scene.UIRoot).GetComponent<UISprite>().alpha);
 
         Host.Advance(1f);
         Player player = scene.Player;
@@ -407,7 +407,7 @@ public class PlayTests : GameTest
     public void SlidingThroughACrystalShakesTheCameraPastTheSlide()
     {
         BootScene scene = Play(Chunk("<crystal position=\"0,10\"/>"));
-        Transform cam = Camera.main.transform;
+        Transform shake = Camera.main.transform.parent;
         bool broken = false;
         EventManager.OnObjectBroken += o => broken = true;
         RunTo(scene.Player, 6f);
@@ -416,8 +416,8 @@ public class PlayTests : GameTest
         Host.PressKey(KeyCode.UpArrow);
         Host.Advance(0.05f);
         Assert.False(scene.Player.GetComponent<PlayerJumpHandler>().Sliding);
-        Assert.NotEqual(0f, cam.localPosition.x);
+        Assert.NotEqual(Vector3.zero, shake.localPosition);
         Host.Advance(0.5f);
-        Assert.Equal(0f, cam.localPosition.x);
+        Assert.Equal(Vector3.zero, shake.localPosition);
     }
 }

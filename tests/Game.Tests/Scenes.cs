@@ -223,11 +223,12 @@ public static class Scenes
     private static void CameraRig(GameObject root, GameObject player)
     {
         GameObject rig = Child(root, "CameraRig");
-        GameObject main = Child(rig, "MainCamera");
+        GameObject shaker = Child(rig, "Shake");
+        CameraShake.ShakeParams shake = new CameraShake.ShakeParams { duration = 0.5f, speed = 2f, magnitude = 0.2f };
+        Add<CameraShake>(shaker, s => { s.m_shakeCrushObject = shake; s.m_shakeGiant = shake; s.m_shakeRoll = shake; });
+        GameObject main = Child(shaker, "MainCamera");
         main.tag = "MainCamera";
         Add<Camera>(main);
-        CameraShake.ShakeParams shake = new CameraShake.ShakeParams { duration = 0.5f, speed = 2f, magnitude = 0.2f };
-        Add<CameraShake>(main, s => { s.m_shakeCrushObject = shake; s.m_shakeGiant = shake; s.m_shakeRoll = shake; });
         Add<CameraController>(rig, c => c.m_target = player.transform);
         GameObject sky = Child(root, "SkyboxCamera");
         Add<Camera>(sky);
