@@ -53,26 +53,25 @@ public static class NGUITools
         return null;
     }
 
-    /// <summary>Sets activeSelf on the object and on all its descendants.</summary>
+    /// <summary>
+    /// As NGUI does under Unity 4's nested active state: off sets only the object; on sets the object
+    /// and goes down into its children only when none of them is active (a tree switched off by an
+    /// older recursive call), parents first. Children hidden on purpose stay hidden.
+    /// </summary>
     public static void SetActive(GameObject go, bool state)
     {
         if (go == null) return;
-        List<GameObject> tree = new List<GameObject>();
-        Collect(go.transform, tree);
-        if (state)
-        {
-            // Parents first, so each child wakes under an active parent.
-            for (int i = 0; i < tree.Count; i++) tree[i].SetActive(true);
-        }
-        else
-        {
-            for (int i = tree.Count - 1; i >= 0; i--) tree[i].SetActive(false);
-        }
+        if (state) Activate(go.transform);
+        else go.SetActive(false);
     }
 
-    private static void Collect(Transform t, List<GameObject> result)
+    private static void Activate(Transform t)
     {
-        result.Add(t.gameObject);
-        for (int i = 0; i < t.childCount; i++) Collect(t.GetChild(i), result);
+        t.gameObject.SetActive(true);
+        for (int i = 0; i < t.childCount; i++)
+        {
+            if (t.GetChild(i).gameObject.activeSelf) return;
+        }
+        for (int i = 0; i < t.childCount; i++) Activate(t.GetChild(i));
     }
 }
