@@ -66,11 +66,16 @@ public class BootScene
         Add<PlayerAnimationController>(player);
         Add<AudioSource>(player);
 
-        // The model idles on its looping default clip until the level's intro lands it.
+        // The model idles on its looping default clip until the level's intro lands it; the other
+        // loops run until the runner's state changes, the clips it lacks end at once.
         GameObject model = Child(player, "Model");
         Add<MeshRenderer>(model);
-        AnimationClip idle = new AnimationClip { name = "idle start", wrapMode = WrapMode.Loop };
-        Add<Animation>(model, a => { a.AddClip(idle, idle.name); a.clip = idle; });
+        Animation animation = Add<Animation>(model);
+        foreach (string clip in new[] { "run", "Walk", "jump mid", "dive mid", "idle start" })
+        {
+            animation.clip = new AnimationClip { name = clip, wrapMode = WrapMode.Loop };
+            animation.AddClip(animation.clip, clip);
+        }
         Add<Animation>(Child(player, "VFX_Beam"));
 
         AudioSource loop = Add<AudioSource>(Child(player, "RunAudio"));

@@ -189,7 +189,7 @@ public class OutcomeTests : GameTest
         Assert.True(Results());
         Assert.Equal(LevelConclusion.WIN, L.Conclusion);
         Assert.Equal(new[] { "win", "outro WIN", "up", "exit", "outro animation ended", "complete" }, Outro());
-        Assert.True(UnityEngine.Object.FindObjectOfType(typeof(IntroOverlay)) is IntroOverlay overlay && overlay.Visible);
+        Assert.Equal(1f, ((IntroOverlay)UnityEngine.Object.FindObjectOfType(typeof(IntroOverlay))).GetComponent<UISprite>().alpha);
 
         Func<int, float> star = i => Ui("EndDialog/Star" + i).GetComponent<UITweener>().tweenFactor;
         Assert.Equal(0f, star(1));

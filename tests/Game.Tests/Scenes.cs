@@ -300,7 +300,7 @@ public static class Scenes
         Pickup<PickupLifeOrb>("Pickups/LifeOrb");
         Vector3 tall = new Vector3(0.9f, 2f, 0.5f), low = new Vector3(0.9f, 1f, 0.5f);
         Entity<Wall>("Obstacles/Wall", Collideable, new Vector3(0f, 1f, 0f), tall, w => w.m_isTallObstacle = true);
-        Entity<MineralRock>("Obstacles/MineralRock", Collideable, new Vector3(0f, 0.5f, 0f), low, r => r.m_isCrushable = true);
+        Entity<MineralRock>("Obstacles/MineralRock", Collideable, new Vector3(0f, 0.35f, 0f), new Vector3(0.9f, 0.7f, 0.5f), r => r.m_isCrushable = true);
         Entity<BreakableCrystal>("Obstacles/Crystal", Collideable, new Vector3(0f, 0.5f, 0f), low, c => c.m_isBreakable = true);
     }
 }
