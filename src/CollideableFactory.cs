@@ -60,7 +60,7 @@ public static class CollideableFactory
 					WormAlien worm = Spawn<WormAlien>(AssetFor(data, WORM_ASSET), data, 0f);
 					if (worm == null) return null;
 					worm.Speed = data.Speed;
-					worm.MoveTarget = MoveTarget(data, 0f);
+					worm.MoveTarget = MoveTarget(data);
 					return Single(worm);
 				}
 
@@ -70,7 +70,7 @@ public static class CollideableFactory
 					if (alien == null) return null;
 					alien.Speed = data.Speed;
 					alien.TriggerRadius = data.TriggerRadius;
-					alien.MoveTarget = MoveTarget(data, 0f);
+					alien.MoveTarget = MoveTarget(data);
 					return Single(alien);
 				}
 
@@ -117,7 +117,7 @@ public static class CollideableFactory
 					platform.Speed = data.Speed;
 					platform.Interval = data.Interval;
 					platform.Looping = data.Loop;
-					platform.MoveTarget = MoveTarget(data, 0f);
+					platform.MoveTarget = MoveTarget(data);
 					return Single(platform);
 				}
 
@@ -318,13 +318,13 @@ public static class CollideableFactory
 	}
 
 	/// <summary>
-	/// The entry's target (x, z) as a chunk-local point at the given height. An entry without a
+	/// The entry's target (x, z) as a chunk-local point on the ground. An entry without a
 	/// target (the default 0,0) targets its own position, so it stays where it is.
 	/// </summary>
-	private static Vector3 MoveTarget(CollideableData data, float height)
+	private static Vector3 MoveTarget(CollideableData data)
 	{
 		Vector2 target = data.MoveTarget == Vector2.zero ? data.Position : data.MoveTarget;
-		return new Vector3(target.x, height, target.y);
+		return new Vector3(target.x, 0f, target.y);
 	}
 
 	private static CollideableBase[] Single(CollideableBase entity)

@@ -52,12 +52,8 @@ public static class WorldManager
 				continue;
 			}
 
+			// Its levels are new, so LOCKED with no stars.
 			world.Locked = true;
-			foreach (LevelData level in world.Levels)
-			{
-				level.LockState = LevelLockState.LOCKED;
-				level.Stars = 0;
-			}
 			m_worlds.Add(world);
 		}
 

@@ -4,13 +4,6 @@ using Xunit;
 /// <summary>Jobs 19, 24 and 25: music and sound, the interface effects, the platform helpers.</summary>
 public class PresentationTests : GameTest
 {
-    private static GameObject Object(string name, GameObject parent = null)
-    {
-        GameObject go = new GameObject(name);
-        if (parent != null) go.transform.parent = parent.transform;
-        return go;
-    }
-
     [Fact]
     public void MenuMusicFadesInThenLevelsCrossfadeToGameMusicAndBack()
     {
@@ -60,12 +53,12 @@ public class PresentationTests : GameTest
 
     private static OSFManager Effects()
     {
-        GameObject ui = Object("UI Root");
+        GameObject ui = Child(null, "UI Root");
         ui.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
-        GameObject uiCamera = Object("UICamera", ui);
+        GameObject uiCamera = Child(ui, "UICamera");
         uiCamera.layer = LayerMask.NameToLayer("UI");
         uiCamera.AddComponent<Camera>().orthographic = true;
-        GameObject main = Object("Main Camera");
+        GameObject main = Child(null, "Main Camera");
         main.tag = "MainCamera";
         main.AddComponent<Camera>();
 
@@ -75,7 +68,7 @@ public class PresentationTests : GameTest
         Host.RegisterResource("Effects/Score", visual);
         GameObject template = Host.NewPrefab("OSF");
         template.AddComponent<OSF>();
-        GameObject manager = Object("Effects", ui);
+        GameObject manager = Child(ui, "Effects");
         manager.SetActive(false);
         OSFManager effects = manager.AddComponent<OSFManager>();
         effects.m_osfTemplatePrefab = template;
@@ -121,7 +114,7 @@ public class PresentationTests : GameTest
         foreach (int memory in new[] { 600, 1024 })
         {
             Host.SystemMemorySize = memory;
-            loader = Object("Loader").AddComponent<TextureLoader>();
+            loader = Child(null, "Loader").AddComponent<TextureLoader>();
             loader.m_resMaterials = new[] { new Material() };
             loader.m_textures = new[] { "Rock" };
             loader.m_menuResMaterials = new[] { new Material() };
@@ -140,18 +133,18 @@ public class PresentationTests : GameTest
     public void SplashAndViewportHelpersFitTheScreen()
     {
         Host.SetScreen(1024, 768, 160f);
-        Object("Splash").AddComponent<Loader>().m_image = new Texture2D(600, 600);
-        GameObject root = Object("UI Root");
+        Child(null, "Splash").AddComponent<Loader>().m_image = new Texture2D(600, 600);
+        GameObject root = Child(null, "UI Root");
         root.SetActive(false);
         root.AddComponent<UIRootAdjustment>();
         root.SetActive(true);
-        GameObject main = Object("Main Camera");
+        GameObject main = Child(null, "Main Camera");
         main.tag = "MainCamera";
         main.AddComponent<Camera>();
-        UIViewport viewport = Object("Viewport").AddComponent<UIViewport>();
-        viewport.topLeft = Object("TopLeft").transform;
+        UIViewport viewport = Child(null, "Viewport").AddComponent<UIViewport>();
+        viewport.topLeft = Child(null, "TopLeft").transform;
         viewport.topLeft.position = new Vector3(-1f, 1f, 10f);
-        viewport.bottomRight = Object("BottomRight").transform;
+        viewport.bottomRight = Child(null, "BottomRight").transform;
         viewport.bottomRight.position = new Vector3(1f, -1f, 10f);
         Host.Step();
 
@@ -165,7 +158,7 @@ public class PresentationTests : GameTest
 
     private static MeshFilter Part(GameObject parent, Vector3 position, Material material)
     {
-        GameObject go = Object("Part", parent);
+        GameObject go = Child(parent, "Part");
         go.transform.localPosition = position;
         MeshFilter filter = go.AddComponent<MeshFilter>();
         filter.sharedMesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.up } };
@@ -177,12 +170,12 @@ public class PresentationTests : GameTest
     public void CombineChildrenMergesMeshesByMaterialAndHidesTheParts()
     {
         Material rock = new Material(), grass = new Material();
-        GameObject single = Object("Single");
+        GameObject single = Child(null, "Single");
         single.transform.position = new Vector3(0f, 0f, 5f);
         MeshFilter part = Part(single, new Vector3(1f, 0f, 0f), rock);
         Part(single, new Vector3(-1f, 0f, 0f), rock);
         single.AddComponent<CombineChildren>();
-        GameObject mixed = Object("Mixed");
+        GameObject mixed = Child(null, "Mixed");
         Part(mixed, Vector3.zero, rock);
         Part(mixed, Vector3.zero, grass);
         mixed.AddComponent<CombineChildren>();
@@ -201,7 +194,7 @@ public class PresentationTests : GameTest
     {
         Scenes.Effect("VFX/Timed");
         GameObject animated = Host.NewPrefab("VFX/Animated");
-        GameObject model = Object("Model", animated);
+        GameObject model = Child(animated, "Model");
         model.AddComponent<Animation>().AddClip(new AnimationClip { length = 1f }, "burst");
         model.AddComponent<ParticleSystem>();
         animated.AddComponent<AnimatedVFX>().m_clipName = "burst";
