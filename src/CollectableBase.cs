@@ -260,7 +260,8 @@ public class CameraController : MonoBehaviour {
 						SetState( CameraState.ROLL );
 						return;
 					}
-				} else {
+				} else if ( m_state != CameraState.ROLL_GIRAFFE || !Physics.CheckSphere(
+						m_target.transform.position, 0.5f, 1<<LayerMask.NameToLayer("CameraHint") ) ) {
 					SetState( CameraState.ROLL );
 					return;
 				}
@@ -407,7 +408,7 @@ public class CameraController : MonoBehaviour {
 
 	private void HandlePlayerLanded( Player player, CollideableBase other ) {
 		if ( m_state == CameraState.LAUNCHED ) {
-			if ( other.Type == CollideableType.ALIEN_ELEPHANT ) {
+			if ( other != null && other.Type == CollideableType.ALIEN_ELEPHANT ) {
 				SetState( CameraState.RUN_HIGH );
 			} else {
 				SetState( CameraState.RUN );
@@ -431,7 +432,7 @@ public class CameraController : MonoBehaviour {
 		// A pending move to RUN_HIGH is cancelled when the new ground is not the elephant.
 		if ( m_state == CameraState.TRANSITION ) {
 			if ( m_currentTransition.m_toState == CameraState.RUN_HIGH ) {
-				if ( ground.Type == CollideableType.ALIEN_ELEPHANT ) {
+				if ( ground != null && ground.Type == CollideableType.ALIEN_ELEPHANT ) {
 					return;
 				} else {
 					SetState( CameraState.RUN );
@@ -442,7 +443,7 @@ public class CameraController : MonoBehaviour {
 		if ( m_state == CameraState.RUN_HIGH ) {
 			return;
 		}
-		if ( ground.Type == CollideableType.ALIEN_ELEPHANT ) {
+		if ( ground != null && ground.Type == CollideableType.ALIEN_ELEPHANT ) {
 			SetState( CameraState.RUN_HIGH );
 			return;
 		}

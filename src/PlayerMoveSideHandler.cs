@@ -232,9 +232,10 @@ public class PlayerMoveSideHandler : MonoBehaviour {
 						}
 						// OBJECT IS NOT COLLECTIBLE OR CRUSHABLE, DO NOT MOVE
 						else {
-							// Reversing straight away restores the lane index and target to the
-							// lane just left.
-							MoveRight();
+							// The lane index goes back to the lane not left, and the runner stays
+							// there without a second, opposite action.
+							m_currentLane += 1;
+							SetState(State.IDLE);
 						}
 					}
 				}
@@ -267,7 +268,8 @@ public class PlayerMoveSideHandler : MonoBehaviour {
 						}
 						// OBJECT IS NOT COLLECTIBLE OR CRUSHABLE, DO NOT MOVE
 						else {
-							MoveLeft();
+							m_currentLane -= 1;
+							SetState(State.IDLE);
 						}
 					}
 				}

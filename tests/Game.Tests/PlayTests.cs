@@ -235,6 +235,20 @@ public class PlayTests : GameTest
     }
 
     [Fact]
+    public void AMoveBlockedAtItsFirstStepKeepsTheLaneAndCountsOnce()
+    {
+        BootScene scene = Play(Chunk("<wall position=\"-1,8\"/>"),
+            () => Scenes.Entity<Wall>("Obstacles/Wall", Scenes.Collideable, new Vector3(0f, 1f, 0f), new Vector3(1.2f, 2f, 4f), w => w.m_isTallObstacle = true),
+            "[{\"type\":\"action\",\"action-type\":\"move\",\"target\":5}]");
+        RunTo(scene.Player, 7f);
+        Host.PressKey(KeyCode.LeftArrow);
+        Host.Advance(0.3f);
+        Assert.Equal(0f, scene.Player.transform.position.x);
+        UILabel progress = scene.UIRoot.transform.Find("GameScreen/HUD/AnchorTopRight/ObjectivesContainer").GetComponentInChildren<HUDObjectiveDisplay>().transform.Find("LabelProgress").GetComponent<UILabel>();
+        Assert.StartsWith("1 ", progress.text);
+    }
+
+    [Fact]
     public void SwipesMapByTheirAngleAndADoubleTapActivates()
     {
         Scenes.Boot();
@@ -401,6 +415,47 @@ public class PlayTests : GameTest
         Assert.Equal(main.transform.rotation, sky.rotation);
         Assert.True(RenderSettings.fog);
         Assert.False(scene.Root.transform.Find("IntroCamera").GetComponent<Camera>().enabled);
+    }
+
+    [Fact]
+    public void TheGiraffePoseUnderACameraHintHoldsUntilTheSlideEnds()
+    {
+        BootScene scene = Play(Chunk(""));
+        GameObject hint = new GameObject("CameraHint");
+        hint.layer = LayerMask.NameToLayer("CameraHint");
+        BoxCollider area = hint.AddComponent<BoxCollider>();
+        area.center = new Vector3(0f, 0f, 100f);
+        area.size = new Vector3(3f, 3f, 200f);
+        Camera main = Camera.main;
+        Host.Advance(1.2f);
+        Host.PressKey(KeyCode.DownArrow);
+        Host.Advance(0.3f);
+        Assert.Equal(48f, main.fieldOfView);
+        PlayerJumpHandler jump = scene.Player.GetComponent<PlayerJumpHandler>();
+        Assert.True(Host.StepUntil(() => !jump.Sliding, 1f));
+        Host.Step();
+        Host.Step();
+        Assert.True(main.fieldOfView < 48f); // back toward the run pose as soon as the runner stands
+    }
+
+    [Fact]
+    public void ALaunchedRunnerLandingOnGroundWithoutAnEntityBringsTheCameraBackToRun()
+    {
+        Scenes.LevelPrefabs();
+        Scenes.Entity<Trampoline>("Obstacles/Trampoline", Scenes.Platform, new Vector3(0f, 0.05f, 0f), new Vector3(0.9f, 0.1f, 2f), t => t.gameObject.AddComponent<AudioSource>());
+        Scenes.TestLevel(Chunk("<trampoline position=\"0,10\" speed=\"10\"/>", "Terrain/Grassy40"), Far);
+        BootScene scene = Scenes.Boot();
+        GameObject bridge = new GameObject("Bridge");
+        bridge.layer = Scenes.Platform;
+        BoxCollider top = bridge.AddComponent<BoxCollider>();
+        top.center = new Vector3(0f, 0.1f, 508f);
+        top.size = new Vector3(3f, 0.2f, 984f);
+        Scenes.PlayLevel(scene);
+        Camera main = Camera.main;
+        Assert.True(Host.StepUntil(() => main.transform.localPosition.z == -2.6f, 3f));
+        Assert.True(Host.StepUntil(() => main.transform.localPosition.z == -2f, 2f));
+        Assert.Null(scene.Player.GroundObject);
+        Assert.Equal(0.2f, scene.Player.transform.position.y, 3);
     }
 
     [Fact]
