@@ -19,6 +19,15 @@ public class BaseAdProvider : MonoBehaviour {
 	/// </summary>
 	public virtual void ShowAd(string name) { }
 
+	/// <summary>
+	/// The tag for the screen shown, else for the screen hidden, by name; null if neither has one.
+	/// </summary>
+	protected string TagFor(string name) {
+		string tag;
+		if ( !m_screenShowTags.TryGetValue(name, out tag) ) m_screenHideTags.TryGetValue(name, out tag);
+		return tag;
+	}
+
 	//--------------------------------------------------------------------------------
 	// Properties
 	//--------------------------------------------------------------------------------

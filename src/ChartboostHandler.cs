@@ -34,9 +34,7 @@ public class ChartboostHandler : BaseAdProvider {
 	//--------------------------------------------------------------------------------
 
 	public override void ShowAd(string name) {
-		string tag;
-		if ( !m_screenShowTags.TryGetValue(name, out tag) ) m_screenHideTags.TryGetValue(name, out tag);
-		ChartboostAds.ShowInterstitial(tag, OnShowInterstitial, OnFailToLoadInterstitial);
+		ChartboostAds.ShowInterstitial(TagFor(name), OnShowInterstitial, OnFailToLoadInterstitial);
 	}
 
 	/// <summary>

@@ -24,8 +24,7 @@ public class UnityAdsHandler : BaseAdProvider
     /// </summary>
     public override void ShowAd(string name)
     {
-        string tag;
-        if (!m_screenShowTags.TryGetValue(name, out tag)) m_screenHideTags.TryGetValue(name, out tag);
+        string tag = TagFor(name);
         if (m_hasCampaigns && tag != null) UnityAds.ShowZone(tag);
     }
 
