@@ -55,7 +55,7 @@ public class BootTests : GameTest
         BootScene scene = BootToMenu();
         AudioManager.SoundEnabled = false;
         AudioManager.MusicEnabled = false;
-        PickupLifeOrb orb = Scenes.Pickup<PickupLifeOrb>("Pickups/LifeOrb");
+        PickupLifeOrb orb = BootScene.Pickup<PickupLifeOrb>("Pickups/LifeOrb");
         EventManager.RaisePickupCollected(orb);
         WorldManager.WorldPurchased("level_pack_01");
         PlayerProfile.Save();

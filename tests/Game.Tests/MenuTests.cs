@@ -322,7 +322,7 @@ public class MenuTests : GameTest
     [Fact]
     public void SpacePlaysTheLastUnlockedLevelAndLaterLevelsSkipTheStory()
     {
-        Scenes.LevelPrefabs();
+        BootScene.LevelPrefabs();
         BootScene scene = WorldSelect();
         WorldManager.GetLevelDataByPath("world1/level2").LockState = LevelLockState.UNLOCKED;
         string selected = null;
@@ -346,7 +346,7 @@ public class MenuTests : GameTest
     [InlineData("ButtonAnyKey")]
     public void FirstLevelShowsTheStoryUntilItEnds(string end)
     {
-        Scenes.LevelPrefabs();
+        BootScene.LevelPrefabs();
         BootScene scene = WorldSelect();
         string selected = null;
         EventManager.OnLevelSelected += path => selected = path;
@@ -372,7 +372,7 @@ public class MenuTests : GameTest
     public void LevelEndShowsAnAdAfterMenusThatShowedNone()
     {
         Scenes.TestLevel("<Chunk id=\"A\" terrain=\"Terrain/Grassy20\"/>", "[{\"type\":\"distance\",\"target\":5}]");
-        Scenes.LevelPrefabs();
+        BootScene.LevelPrefabs();
         BootScene scene = WorldSelect();
         Host.PressKey(KeyCode.Space);
         Reach<LevelSelectScreen>(scene);

@@ -25,7 +25,7 @@ public class OutcomeTests : GameTest
 
     private void Boot(string level)
     {
-        Scenes.LevelPrefabs();
+        BootScene.LevelPrefabs();
         S = Scenes.Boot();
         EventManager.OnPlayerCrashed += (p, o) => { m_crash = o; m_crashZ = p.transform.position.z; };
         EventManager.OnLevelStarted += l => m_log.Add("start");
@@ -68,20 +68,6 @@ public class OutcomeTests : GameTest
         return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().Where(e => e.Alive).OrderBy(e => e.transform.position.z).First();
     }
 
-    /// <summary>An obstacle prefab: a box of the given height from y0 up and depth on the layer.</summary>
-    private static T Obstacle<T>(string path, int layer, float y0, float height, float depth, Action<T> setup, bool animated = false) where T : CollideableBase
-    {
-        return Scenes.Entity<T>("Obstacles/" + path, layer, new Vector3(0f, y0 + height / 2f, depth / 2f - 0.5f), new Vector3(0.9f, height, depth), e =>
-        {
-            if (animated)
-            {
-                e.gameObject.AddComponent<AudioSource>();
-                Child(e.gameObject, "Model").AddComponent<Animation>();
-            }
-            setup(e);
-        });
-    }
-
     // Job 14: obstacles -------------------------------------------------------------------------
 
     [Fact]
@@ -122,11 +108,6 @@ public class OutcomeTests : GameTest
     [Fact]
     public void TheRunnerRunsUpARampAndATrampolineLaunchesItOntoAnElevatedPlatform()
     {
-        int platform = Scenes.Platform;
-        Obstacle<ElephantAlien>("Larva/Larva", 0, 0f, 0.25f, 1f, e => { }); // ramps come in front of an elephant: its head, off the hit layers
-        Obstacle<RampPlatform>("Larva/Ramp", platform, -0.1f, 0.3f, 1f, r => r.m_isRamp = true);
-        Obstacle<Trampoline>("Trampoline", platform, 0f, 0.1f, 1f, t => t.gameObject.AddComponent<AudioSource>());
-        Obstacle<ElevatedPlatform>("ElevatedPlatform", platform, 0.4f, 0.1f, 10f, e => e.m_isPlatform = true);
         Play("<elephant position=\"0,9\" ramp=\"true\"/><trampoline position=\"0,20\" speed=\"10\"/><platform position=\"0,26\"/>");
 
         float top = 0f;
@@ -142,12 +123,6 @@ public class OutcomeTests : GameTest
     [Fact]
     public void AliensZitsAndHoveringPlatformsMoveOnTheirOwn()
     {
-        int hit = Scenes.Collideable;
-        Obstacle<RockAlien>("ObstacleRockAlien", hit, 0f, 1f, 1f, a => a.m_isMobile = true, true);
-        Obstacle<WormAlien>("Worm", hit, 0f, 0.5f, 1f, w => w.m_isMobile = true);
-        Obstacle<DeerAlien>("Deer", hit, 0f, 2f, 1f, d => d.m_isMobile = true);
-        Obstacle<EruptingZit>("Zit", hit, 0f, 1f, 1f, z => z.m_testParticles = Child(z.gameObject, "Particles"));
-        Obstacle<HoverPlatform>("HoverPlatform", Scenes.Platform, 0f, 0.3f, 2f, h => h.gameObject.AddComponent<AudioSource>());
         Play("<rockalien position=\"-1,36\" target=\"-1,30\" speed=\"6\" radius=\"12\"/><worm position=\"1,38\" target=\"1,18\" speed=\"1\"/>" +
              "<deer position=\"1,30\" speed=\"1\"/><zit position=\"-1,10\" interval=\"0.3\" duration=\"0.3\"/>" +
              "<hover position=\"-1,4\" target=\"-1,6\" speed=\"4\" interval=\"0.1\" loop=\"true\"/>");

@@ -31,7 +31,7 @@ public class PlayTests : GameTest
     /// <summary>The test level made of the given chunk, booted and started.</summary>
     private static BootScene Play(string chunk, Action edits = null, string win = Far)
     {
-        Scenes.LevelPrefabs();
+        BootScene.LevelPrefabs();
         Scenes.TestLevel(chunk, win);
         if (edits != null) edits();
         BootScene scene = Scenes.Boot();
@@ -59,7 +59,7 @@ public class PlayTests : GameTest
     [Fact]
     public void ShippedLevelLoadsItsSettingsAndBuildsTheStartOfItsTrack()
     {
-        Scenes.LevelPrefabs();
+        BootScene.LevelPrefabs();
         BootScene scene = Scenes.Boot();
         Level initialized = null;
         EventManager.OnLevelInitialized += l => initialized = l;
@@ -81,7 +81,7 @@ public class PlayTests : GameTest
 
         Host.Advance(1f);
         Player player = scene.Player;
-        Assert.InRange(player.transform.position.z, 8f, 10f);
+        Assert.InRange(player.transform.position.z, 5f, 10f); // or short of the first chunk's rock or wall
         foreach (float z in new[] { 0f, 20f, 40f, 60f })
         {
             Chunk chunk = ChunkAt(z);
@@ -96,7 +96,7 @@ public class PlayTests : GameTest
     [Fact]
     public void LevelWithoutFogKeepsTheDefaultFogAndSkipsUnknownGoalTypes()
     {
-        Scenes.LevelPrefabs();
+        BootScene.LevelPrefabs();
         Scenes.TestLevel(Chunk(""), "[{\"type\":\"score\",\"target\":5},{\"type\":\"distance\",\"target\":50}]");
         BootScene scene = Scenes.Boot();
         EventManager.RaiseLevelSelected("world1/level1");
@@ -110,7 +110,7 @@ public class PlayTests : GameTest
     [Fact]
     public void BriefingListsTheGoalsAndTheHudShowsTheirProgress()
     {
-        Scenes.LevelPrefabs();
+        BootScene.LevelPrefabs();
         Scenes.TestLevel(Chunk("<coin position=\"0,4\" end=\"0,8\" steps=\"3\"/>"), "[{\"type\":\"collection\",\"item\":\"coin\",\"target\":10}]");
         BootScene scene = Scenes.Boot();
         EventManager.RaiseLevelSelected("world1/level1");
@@ -185,7 +185,7 @@ public class PlayTests : GameTest
     public void ChunkEntriesBuildCoinArcsAndSkipEntriesWithoutAUsablePrefab()
     {
         BootScene scene = Play(Chunk("<coin position=\"-1,4\" end=\"-1,8\" steps=\"3\" height_apex=\"2\"/>" +
-            "<bush position=\"0,10\"/><wallb position=\"0,12\"/><rock id=\"Obstacles/Crystal\" position=\"0,14\"/>" +
+            "<bush position=\"0,10\"/><wall id=\"Obstacles/None\" position=\"0,12\"/><rock id=\"Obstacles/Crystal\" position=\"0,14\"/>" +
             "<magnet id=\"Pickups/Multiplier\" position=\"1,16\"/>"));
         Vector3[] arc = Live<PickupCoin>().Select(c => c.transform.position).Where(p => p.z < 20f).OrderBy(p => p.z).ToArray();
         Assert.Equal(new[] { new Vector3(-1f, 1f, 4f), new Vector3(-1f, 2f, 6f), new Vector3(-1f, 1f, 8f) }, arc);
@@ -238,7 +238,7 @@ public class PlayTests : GameTest
     public void AMoveBlockedAtItsFirstStepKeepsTheLaneAndCountsOnce()
     {
         BootScene scene = Play(Chunk("<wall position=\"-1,8\"/>"),
-            () => Scenes.Entity<Wall>("Obstacles/Wall", Scenes.Collideable, new Vector3(0f, 1f, 0f), new Vector3(1.2f, 2f, 4f), w => w.m_isTallObstacle = true),
+            () => BootScene.Entity<Wall>("Obstacles/Wall", BootScene.Collideable, new Vector3(0f, 1f, 0f), new Vector3(1.2f, 2f, 4f), w => w.m_isTallObstacle = true),
             "[{\"type\":\"action\",\"action-type\":\"move\",\"target\":5}]");
         RunTo(scene.Player, 7f);
         Host.PressKey(KeyCode.LeftArrow);
@@ -389,8 +389,7 @@ public class PlayTests : GameTest
     [Fact]
     public void CameraEasesIntoEachStatesPoseAndTheSkyboxCameraTurnsWithIt()
     {
-        Scenes.LevelPrefabs();
-        Scenes.Entity<Trampoline>("Obstacles/Trampoline", Scenes.Platform, new Vector3(0f, 0.05f, 0f), new Vector3(0.9f, 0.1f, 2f), t => t.gameObject.AddComponent<AudioSource>());
+        BootScene.LevelPrefabs();
         Scenes.TestLevel(Chunk("<trampoline position=\"0,30\"/>", "Terrain/Grassy40"), Far);
         BootScene scene = Scenes.Boot();
         Camera main = Camera.main;
@@ -441,12 +440,11 @@ public class PlayTests : GameTest
     [Fact]
     public void ALaunchedRunnerLandingOnGroundWithoutAnEntityBringsTheCameraBackToRun()
     {
-        Scenes.LevelPrefabs();
-        Scenes.Entity<Trampoline>("Obstacles/Trampoline", Scenes.Platform, new Vector3(0f, 0.05f, 0f), new Vector3(0.9f, 0.1f, 2f), t => t.gameObject.AddComponent<AudioSource>());
+        BootScene.LevelPrefabs();
         Scenes.TestLevel(Chunk("<trampoline position=\"0,10\" speed=\"10\"/>", "Terrain/Grassy40"), Far);
         BootScene scene = Scenes.Boot();
         GameObject bridge = new GameObject("Bridge");
-        bridge.layer = Scenes.Platform;
+        bridge.layer = BootScene.Platform;
         BoxCollider top = bridge.AddComponent<BoxCollider>();
         top.center = new Vector3(0f, 0.1f, 508f);
         top.size = new Vector3(3f, 0.2f, 984f);

@@ -7,7 +7,7 @@ public class PresentationTests : GameTest
     [Fact]
     public void MenuMusicFadesInThenLevelsCrossfadeToGameMusicAndBack()
     {
-        Scenes.LevelPrefabs();
+        BootScene.LevelPrefabs();
         BootScene scene = Scenes.Boot();
         AudioSource menus = scene.Managers.transform.Find("BGM_Menus").GetComponent<AudioSource>();
         AudioSource game = scene.Managers.transform.Find("BGM_Game").GetComponent<AudioSource>();
@@ -192,7 +192,7 @@ public class PresentationTests : GameTest
     [Fact]
     public void EffectsLiveForTheirDurationOrAnimation()
     {
-        Scenes.Effect("VFX/Timed");
+        BootScene.Effect("VFX/Timed");
         GameObject animated = Host.NewPrefab("VFX/Animated");
         GameObject model = Child(animated, "Model");
         model.AddComponent<Animation>().AddClip(new AnimationClip { length = 1f }, "burst");

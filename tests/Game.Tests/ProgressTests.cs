@@ -10,7 +10,7 @@ public class ProgressTests : GameTest
 
     private void Boot()
     {
-        Scenes.LevelPrefabs();
+        BootScene.LevelPrefabs();
         m_scene = BootScene.Build();
         Assert.True(Host.StepUntil(() => Game.Loaded));
     }
