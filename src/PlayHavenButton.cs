@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Marker component; PlayHavenController finds these buttons by type to hide them.
+/// Marker component; PlayHavenController finds these buttons by type to show or hide them.
 /// </summary>
 public class PlayHavenButton : MonoBehaviour
 {

@@ -65,12 +65,12 @@ public class PlayHavenController : MonoBehaviour
 		MenuManager menum = Object.FindObjectOfType(typeof(MenuManager)) as MenuManager;
 		
 		// The true argument includes inactive children, so buttons already hidden are still found
-		// and kept inactive.
+		// and shown when more_games is enabled.
 		PlayHavenButton[] menuButtons = menum.GetComponentsInChildren<PlayHavenButton>(true); // include inactive children
 		
 		foreach (PlayHavenButton button in menuButtons)
 		{
-			button.gameObject.SetActive(false);
+			button.gameObject.SetActive(moreGamesJSON != null && moreGamesJSON.GetBoolean("enabled"));
 		}
 		
 			

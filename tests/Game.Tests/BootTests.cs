@@ -23,7 +23,6 @@ public class BootTests : GameTest
         Host.Advance(1f);
         Assert.True(Game.Loaded);
         Assert.IsType<LoadingScreen>(scene.Menu.GetCurrentScreen());
-        Assert.False(scene.UIRoot.transform.Find("MainMenuScreen/ButtonMoreGames").gameObject.activeSelf);
 
         Assert.True(Host.StepUntil(() => scene.Menu.GetCurrentScreen() is MainMenuScreen, 3f));
         Assert.True(Time.realtimeSinceStartup >= 2f);
