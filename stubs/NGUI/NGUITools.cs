@@ -53,26 +53,24 @@ public static class NGUITools
         return null;
     }
 
-    /// <summary>Sets activeSelf on the object and on all its descendants.</summary>
+    /// <summary>
+    /// As NGUI under Unity 4: on turns the object on, and its children (by the same rule) only when
+    /// none of them is active; off turns the object alone off.
+    /// </summary>
     public static void SetActive(GameObject go, bool state)
     {
         if (go == null) return;
-        List<GameObject> tree = new List<GameObject>();
-        Collect(go.transform, tree);
-        if (state)
-        {
-            // Parents first, so each child wakes under an active parent.
-            for (int i = 0; i < tree.Count; i++) tree[i].SetActive(true);
-        }
-        else
-        {
-            for (int i = tree.Count - 1; i >= 0; i--) tree[i].SetActive(false);
-        }
+        if (state) Activate(go.transform);
+        else go.SetActive(false);
     }
 
-    private static void Collect(Transform t, List<GameObject> result)
+    private static void Activate(Transform t)
     {
-        result.Add(t.gameObject);
-        for (int i = 0; i < t.childCount; i++) Collect(t.GetChild(i), result);
+        t.gameObject.SetActive(true);
+        for (int i = 0; i < t.childCount; i++)
+        {
+            if (t.GetChild(i).gameObject.activeSelf) return;
+        }
+        for (int i = 0; i < t.childCount; i++) Activate(t.GetChild(i));
     }
 }

@@ -415,12 +415,20 @@ public class MenuTests : GameTest
         Assert.Empty(ChartboostAds.Shown);
     }
 
-    // Job 21: the config hides the more-games buttons; without that section the button shows the placement.
+    // Job 21: the shipped config shows the more-games button, whose click shows the placement;
+    // disabled in the config, the button stays hidden, also when the main menu is shown again.
     [Fact]
-    public void MoreGamesButtonShowsThePlacement()
+    public void MoreGamesButtonFollowsTheConfigAndShowsThePlacement()
     {
         BootScene scene = MainMenu();
         Assert.True(Host.Click(Ui(scene, "MainMenuScreen/ButtonMoreGames")));
         Assert.Equal(new[] { "level_complete" }, MoreGames.Shown);
+
+        Restart();
+        Scenes.Config(c => c["playhaven"]["more_games"]["enabled"] = false);
+        scene = WorldSelect();
+        Host.Click(Ui(scene, "WorldSelectScreen/ButtonBack"));
+        Reach<MainMenuScreen>(scene);
+        Assert.False(Ui(scene, "MainMenuScreen/ButtonMoreGames").activeInHierarchy);
     }
 }

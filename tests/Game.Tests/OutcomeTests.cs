@@ -316,7 +316,7 @@ public class OutcomeTests : GameTest
     {
         Assert.Equal(paused, Game.paused);
         Assert.Equal(paused ? 0f : 1f, Time.timeScale);
-        Assert.Equal(paused, Ui("PauseDialog").activeSelf);
+        Assert.Equal(paused, Ui("PauseDialog").activeInHierarchy);
     }
 
     [Fact]
