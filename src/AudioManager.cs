@@ -184,9 +184,9 @@ public class AudioManager : MonoBehaviour {
     }
     public void FadeOut(float duration) {
         m_crossfadeLength = duration;
-        // Starts the fade from the channel's real volume, which already includes the mute and
-        // pause factor.
-        m_fadeOutStart = m_channel1.volume;
+        // Starts the fade from the channel's own factor; mute and pause stay applied through the
+        // target volume.
+        m_fadeOutStart = m_volume1;
         SetState(State.FADE_OUT);
     }
     public void CrossFade(string track) {
@@ -203,7 +203,7 @@ public class AudioManager : MonoBehaviour {
         m_crossfadeLength = duration;
         m_channel1.volume = 0.0f;
         m_channel1.Play();
-        m_fadeOutStart = m_channel2.volume;
+        m_fadeOutStart = m_volume1;
         SetState(State.CROSSFADE);
     }
     #endregion

@@ -19,14 +19,19 @@ public class PresentationTests : GameTest
         Host.Step();
         Assert.Equal(0f, menus.volume);
         AudioManager.MusicEnabled = true;
+        Host.Step();
 
         EventManager.RaiseLevelSelected("world1/level1");
         Host.Advance(1f);
         Assert.InRange(game.volume, 0.1f, 0.5f);
+        Assert.InRange(menus.volume, 0.29f, 0.31f); // halfway out from 0.6
         Host.Advance(1.5f);
         Assert.True(game.isPlaying);
         Assert.False(menus.isPlaying);
 
+        AudioManager.Instance.FadeOut();
+        Host.Advance(1f);
+        Assert.InRange(game.volume, 0.29f, 0.31f);
         scene.Level.EndLevel();
         Host.Advance(2.5f);
         Assert.True(menus.isPlaying);
