@@ -54,4 +54,10 @@ public class PowerupMultiplier : PowerupBase {
 		if (!m_active) { return; }
 		m_timer = 0.0f;
 	}
+	public override void Cleanup() {
+		// Ends only if still active, so the end event is raised once.
+		if (m_active) {
+			EventManager.RaiseMultiplierPowerupEnded(this);
+		}
+	}
 }

@@ -346,6 +346,28 @@ public class PlayTests : GameTest
     }
 
     [Fact]
+    public void ARestartEndsARunningMultiplier()
+    {
+        BootScene scene = Play(Chunk("<coin position=\"0,4\"/><multiplier position=\"0,6\"/>"),
+            () => Powerup("multiplier", "{\"duration\":10,\"value\":2}"));
+        Player player = scene.Player;
+        RunTo(player, 7f);
+        Assert.Equal(3, player.Score.Multiplier);
+        bool started = false;
+        EventManager.OnLevelStarted += l => started = true;
+        Host.PressKey(KeyCode.Escape);
+        Host.Step();
+        Assert.True(Host.Click(scene.UIRoot.transform.Find("GameScreen/PauseDialog/ButtonRestart").gameObject));
+        GameObject briefing = scene.UIRoot.transform.Find("GameScreen/ObjectivesDialog").gameObject;
+        Assert.True(Host.StepUntil(() => briefing.activeSelf, 5f));
+        Host.Advance(1f);
+        Host.PressKey(KeyCode.Space);
+        Assert.True(Host.StepUntil(() => started, 10f));
+        RunTo(player, 5f);
+        Assert.Equal(1, player.Score.Score);
+    }
+
+    [Fact]
     public void TimewarpMakesTheRunnerGiantForItsDuration()
     {
         BootScene scene = Play(Chunk("<magnet position=\"0,2\"/><timewarp position=\"0,6\"/>", "Terrain/Grassy40"),
