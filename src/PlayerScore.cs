@@ -45,7 +45,6 @@ public class PlayerScore {
 		m_runScore = 0.0f;
 		m_gemsCollected = 0;
 		m_gemCountMultiplier = 1;
-		m_gemScoreValue = DEFAULT_GEM_SCORE_VALUE;
 	}
 	
 	void HandleMultiplierPowerupEnded(PowerupMultiplier multiplier) {

@@ -292,11 +292,12 @@ public class PlayTests : GameTest
     [Fact]
     public void CoinsBadgesAndLifeOrbsGoToScoreStarsAndInventory()
     {
-        BootScene scene = Play(Chunk("<coin position=\"0,4\" end=\"0,8\" steps=\"3\"/><badge position=\"0,11\"/><badge position=\"0,13\"/><lifeorb position=\"0,16\"/>"));
+        BootScene scene = Play(Chunk("<coin position=\"0,4\" end=\"0,8\" steps=\"3\"/><badge position=\"0,11\"/><badge position=\"0,13\"/><lifeorb position=\"0,16\"/>"),
+            () => Edit(c => c["player"]["score"]["gems"]["value"] = 5));
         Player player = scene.Player;
         RunTo(player, 19f);
         Assert.Equal(3, player.Score.GemsCollected);
-        Assert.Equal(3, player.Score.Score);
+        Assert.Equal(15, player.Score.Score);
         Assert.Equal(2, scene.Level.Badges);
         Assert.Equal(1, player.Inventory.ItemCount(PickupTypes.LIFEORB));
 
