@@ -73,6 +73,11 @@ public class TapGesture : MonoBehaviour
                     {
                         SetState(TapGesture.State.COOLDOWN);
                     }
+                    // A touch that moves past the tolerance from where it went down is no tap.
+                    else if (Vector3.Distance(Vector2ToVector3(GetTouchPositions()), m_touchOrigin) / m_runTimeDPI > m_distanceTolerance)
+                    {
+                        SetState(TapGesture.State.INVALID);
+                    }
 
                     // After a release, time was just reset, so this only triggers on a held touch.
                     if (m_time > m_tapTimeout)
@@ -125,6 +130,7 @@ public class TapGesture : MonoBehaviour
                     // Each entry into RECOGNIZING is one touch-down, so two entries make a double
                     // tap.
                     m_tapCount++;
+                    m_touchOrigin = Vector2ToVector3(GetTouchPositions());
                     break;
                 }
             case TapGesture.State.VALID:

@@ -263,7 +263,7 @@ public class PlayTests : GameTest
                 Host.Step();
             }
             Host.SetTouches();
-            Host.Advance(0.5f);
+            Host.Advance(0.2f); // quick: within the tap interval
         };
         Action<int> taps = count =>
         {
@@ -277,11 +277,11 @@ public class PlayTests : GameTest
             Host.Advance(0.5f);
         };
 
+        swipe(new Vector2(-10f, 0f));
         swipe(new Vector2(-150f, 0f));
         swipe(new Vector2(150f, 0f));
         swipe(new Vector2(0f, 150f));
         swipe(new Vector2(0f, -150f));
-        swipe(new Vector2(-10f, 0f));
         taps(1);
         taps(2);
         Assert.Equal(new[] { InputAction.LEFT, InputAction.RIGHT, InputAction.JUMP, InputAction.SLIDE, InputAction.ACTIVATE }, actions);
