@@ -263,7 +263,7 @@ public class PlayTests : GameTest
                 Host.Step();
             }
             Host.SetTouches();
-            Host.Advance(0.5f);
+            Host.Advance(0.2f); // quick: within the tap interval
         };
         Action<int> taps = count =>
         {
@@ -277,11 +277,11 @@ public class PlayTests : GameTest
             Host.Advance(0.5f);
         };
 
+        swipe(new Vector2(-10f, 0f));
         swipe(new Vector2(-150f, 0f));
         swipe(new Vector2(150f, 0f));
         swipe(new Vector2(0f, 150f));
         swipe(new Vector2(0f, -150f));
-        swipe(new Vector2(-10f, 0f));
         taps(1);
         taps(2);
         Assert.Equal(new[] { InputAction.LEFT, InputAction.RIGHT, InputAction.JUMP, InputAction.SLIDE, InputAction.ACTIVATE }, actions);
@@ -292,11 +292,12 @@ public class PlayTests : GameTest
     [Fact]
     public void CoinsBadgesAndLifeOrbsGoToScoreStarsAndInventory()
     {
-        BootScene scene = Play(Chunk("<coin position=\"0,4\" end=\"0,8\" steps=\"3\"/><badge position=\"0,11\"/><badge position=\"0,13\"/><lifeorb position=\"0,16\"/>"));
+        BootScene scene = Play(Chunk("<coin position=\"0,4\" end=\"0,8\" steps=\"3\"/><badge position=\"0,11\"/><badge position=\"0,13\"/><lifeorb position=\"0,16\"/>"),
+            () => Edit(c => c["player"]["score"]["gems"]["value"] = 5));
         Player player = scene.Player;
         RunTo(player, 19f);
         Assert.Equal(3, player.Score.GemsCollected);
-        Assert.Equal(3, player.Score.Score);
+        Assert.Equal(15, player.Score.Score);
         Assert.Equal(2, scene.Level.Badges);
         Assert.Equal(1, player.Inventory.ItemCount(PickupTypes.LIFEORB));
 
@@ -343,6 +344,28 @@ public class PlayTests : GameTest
         Assert.Equal(3, player.Score.GemsCollected);
         Assert.Equal(3, player.Score.Score);
         Assert.Equal(0f, icon.alpha);
+    }
+
+    [Fact]
+    public void ARestartEndsARunningMultiplier()
+    {
+        BootScene scene = Play(Chunk("<coin position=\"0,4\"/><multiplier position=\"0,6\"/>"),
+            () => Powerup("multiplier", "{\"duration\":10,\"value\":2}"));
+        Player player = scene.Player;
+        RunTo(player, 7f);
+        Assert.Equal(3, player.Score.Multiplier);
+        bool started = false;
+        EventManager.OnLevelStarted += l => started = true;
+        Host.PressKey(KeyCode.Escape);
+        Host.Step();
+        Assert.True(Host.Click(scene.UIRoot.transform.Find("GameScreen/PauseDialog/ButtonRestart").gameObject));
+        GameObject briefing = scene.UIRoot.transform.Find("GameScreen/ObjectivesDialog").gameObject;
+        Assert.True(Host.StepUntil(() => briefing.activeSelf, 5f));
+        Host.Advance(1f);
+        Host.PressKey(KeyCode.Space);
+        Assert.True(Host.StepUntil(() => started, 10f));
+        RunTo(player, 5f);
+        Assert.Equal(1, player.Score.Score);
     }
 
     [Fact]
