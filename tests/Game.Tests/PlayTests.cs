@@ -354,16 +354,10 @@ public class PlayTests : GameTest
         Player player = scene.Player;
         RunTo(player, 7f);
         Assert.Equal(3, player.Score.Multiplier);
-        bool started = false;
-        EventManager.OnLevelStarted += l => started = true;
         Host.PressKey(KeyCode.Escape);
         Host.Step();
         Assert.True(Host.Click(scene.UIRoot.transform.Find("GameScreen/PauseDialog/ButtonRestart").gameObject));
-        GameObject briefing = scene.UIRoot.transform.Find("GameScreen/ObjectivesDialog").gameObject;
-        Assert.True(Host.StepUntil(() => briefing.activeSelf, 5f));
-        Host.Advance(1f);
-        Host.PressKey(KeyCode.Space);
-        Assert.True(Host.StepUntil(() => started, 10f));
+        Scenes.StartFromBriefing(scene, 5f);
         RunTo(player, 5f);
         Assert.Equal(1, player.Score.Score);
     }

@@ -50,12 +50,18 @@ public static class Scenes
     /// <summary>Selects the level as the level screen does and runs its briefing until the level starts.</summary>
     public static void PlayLevel(BootScene scene, string path = "world1/level1")
     {
-        bool started = false;
-        EventManager.OnLevelStarted += level => started = true;
         EventManager.RaiseLevelSelected(path);
         scene.Menu.SetScreen("GameScreen");
+        StartFromBriefing(scene, 30f);
+    }
+
+    /// <summary>Waits up to the given seconds for the level's briefing, then starts the level from it.</summary>
+    public static void StartFromBriefing(BootScene scene, float briefingSeconds)
+    {
+        bool started = false;
+        EventManager.OnLevelStarted += level => started = true;
         GameObjectivesDialog briefing = Find<GameObjectivesDialog>(scene.UIRoot);
-        Assert.True(Host.StepUntil(() => briefing.gameObject.activeInHierarchy));
+        Assert.True(Host.StepUntil(() => briefing.gameObject.activeInHierarchy, briefingSeconds));
         Host.Advance(1f);
         Host.PressKey(KeyCode.Space);
         Assert.True(Host.StepUntil(() => started, 10f));
