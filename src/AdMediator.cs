@@ -58,11 +58,10 @@ public class AdMediator : MonoBehaviour
             // get a list of providers that respond the the show tag of the given screen
             foreach (BaseAdProvider provider in m_adProviders)
             {
-                if (provider.screenShowTags.ContainsKey(screen.name) && provider.enabled)
+                // A provider with probability 0 would repeat the previous key, so it is left out.
+                if (provider.screenShowTags.ContainsKey(screen.name) && provider.enabled && provider.probability > 0)
                 {
                     sum = sum + provider.probability;
-                    // A provider with probability 0 repeats the previous key, and Dictionary.Add
-                    // throws on a repeated key.
                     providers.Add(sum, provider);
                 }
             }
@@ -108,7 +107,7 @@ public class AdMediator : MonoBehaviour
             // get a list of providers that respond the the hide tag of the given screen
             foreach (BaseAdProvider provider in m_adProviders)
             {
-                if (provider.screenHideTags.ContainsKey(screen.name) && provider.enabled)
+                if (provider.screenHideTags.ContainsKey(screen.name) && provider.enabled && provider.probability > 0)
                 {
                     sum = sum + provider.probability;
                     providers.Add(sum, provider);
@@ -151,7 +150,7 @@ public class AdMediator : MonoBehaviour
                 // A name in either tag table qualifies; the threshold matches the show handler.
                 if (provider.screenShowTags.ContainsKey(name) || provider.screenHideTags.ContainsKey(name))
                 {
-                    if (provider.enabled)
+                    if (provider.enabled && provider.probability > 0)
                     {
                         sum = sum + provider.probability;
                         providers.Add(sum, provider);

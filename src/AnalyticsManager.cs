@@ -133,12 +133,10 @@ public class AnalyticsManager : MonoBehaviour {
 		// Tile is the player's z distance from the start of the current chunk, or -1 when there is
 		// no chunk.
 		float tileZPos = GetPlayerTile();
-		// CurrentChunk is dereferenced for chunk_id, so a null chunk throws here even though
-		// GetPlayerTile allows for it.
 		ReportEvent( 
 			ANALYTICS_EVENT_PLAYER_CRASHED , 
 			"level", m_level.LevelNumber , 
-			"chunk_id", m_level.CurrentChunk.ChunkID ,
+			"chunk_id", m_level.CurrentChunk != null ? m_level.CurrentChunk.ChunkID : m_level.CurrentChunkId ,
 			"chunk_tile", (double)tileZPos ,
 			"obstacle", obstacle.Type.ToString()
 		);
@@ -164,7 +162,7 @@ public class AnalyticsManager : MonoBehaviour {
 		ReportEvent( 
 			ANALYTICS_EVENT_POWERUP_ACTIVATED , 
 			"level", m_level.LevelNumber , 
-			"chunk_id", m_level.CurrentChunk.ChunkID , 
+			"chunk_id", m_level.CurrentChunk != null ? m_level.CurrentChunk.ChunkID : m_level.CurrentChunkId , 
 			"chunk_tile", (double)tileZPos,
 			"powerup", pickup.PickupType.ToString()
 		);

@@ -61,7 +61,7 @@ public class CollectionGoal : GoalBase
 
         // An unknown item leaves m_targetType as ERROR, which no pickup should match.
         String item = json.GetString("item");
-        ParseItemType(item);
+        ParseItemType(item != null ? item.ToLower() : item);
 
         return true;
     }
@@ -102,6 +102,9 @@ public class CollectionGoal : GoalBase
                 break;
             case "lifeorb":
                 m_targetType = PickupTypes.LIFEORB;
+                break;
+            case "magnet":
+                m_targetType = PickupTypes.MAGNET;
                 break;
         }
     }

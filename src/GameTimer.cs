@@ -75,6 +75,7 @@ public class GameTimer : MonoBehaviour {
 
 	private void OnLevelStarted (Level level) {
         m_levelActive = true;
+        m_paused = false;
         m_lastUpdate = Time.realtimeSinceStartup;
 
         m_time = 0;

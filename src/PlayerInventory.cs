@@ -17,6 +17,7 @@ public class PlayerInventory
     {
         EventManager.OnPickupCollected += HandlePickupCollected;
         EventManager.OnLevelInitialized += HandleLevelInitialized;
+        m_teleportersPerPickup = DEFAULT_TELEPORTERS_PER_PICKUP;
     }
 
     private void HandlePickupCollected(PickupBase pickup)
@@ -24,9 +25,10 @@ public class PlayerInventory
         switch (pickup.PickupType)
         {
             case PickupTypes.LIFEORB:
-                // Only life orbs are counted on pickup. Teleporter pickups do not change any count
-                // here.
                 m_lifeOrbCount++;
+                break;
+            case PickupTypes.TELEPORTER:
+                m_teleporterCount += m_teleportersPerPickup;
                 break;
         }
     }

@@ -280,9 +280,10 @@ public class PlayerJumpHandler : MonoBehaviour {
 
 		RaycastHit hitInfo;
 		// Starts 1.5 heights up and reaches 1.55 heights, so ground up to 0.05 heights below the
-		// feet is still snapped to; with height 2 the ray starts 3 up and reaches 3.1.
+		// feet is still snapped to; with height 2 the ray starts 3 up and reaches 3.1. While
+		// jumping it reaches the feet only, so the ground just left does not pull the rise back.
 		if (Physics.Raycast(transform.position + transform.up * m_charachterHeight * 1.5f, 
-							-transform.up, out hitInfo, m_charachterHeight * 1.55f, 
+							-transform.up, out hitInfo, m_charachterHeight * (m_state == State.JUMPING ? 1.5f : 1.55f), 
 							1 << LayerMask.NameToLayer("Platform"))) {
 			// Snapping to the hit point also lifts the player onto a step that rises above the
 			// feet.

@@ -163,10 +163,9 @@ public class PlayerPowerupHandler : MonoBehaviour {
 		if (m4 == null) {
 			m_timewarpDuration = DEFAULT_TIMEWARP_DURATION;
 			m_timewarpSpeed = DEFAULT_TIMEWARP_SPEED;
+			m_timewarpSideSpeed = DEFAULT_TIMEWARP_SIDESPEED;
 		}
 		else {
-			// Side speed is read only here; when the timewarp object is absent it keeps whatever
-			// value it had before.
 			try { m_timewarpSideSpeed = (float) m4.GetNumber("side-speed"); } catch {
 				m_timewarpSideSpeed = DEFAULT_TIMEWARP_SIDESPEED; }
 			try { m_timewarpSpeed = (float) m4.GetNumber("speed"); } catch {
@@ -230,6 +229,7 @@ public class PlayerPowerupHandler : MonoBehaviour {
 		if (m == null) {
 			m_timewarpDuration = DEFAULT_TIMEWARP_DURATION;
 			m_timewarpSpeed = DEFAULT_TIMEWARP_SPEED;
+			m_timewarpSideSpeed = DEFAULT_TIMEWARP_SIDESPEED;
 		}
 		else {
 			// DURATION OF TIMEWARP
@@ -237,6 +237,9 @@ public class PlayerPowerupHandler : MonoBehaviour {
 
 			// SPEED MODIFIER OF TIMEWARP
 			XMLParser.GetFloat(m, "scale", out m_timewarpSpeed, DEFAULT_TIMEWARP_SPEED);
+
+			// SIDE SPEED OF TIMEWARP
+			XMLParser.GetFloat(m, "side-speed", out m_timewarpSideSpeed, DEFAULT_TIMEWARP_SIDESPEED);
 		}
 		
 		return true;

@@ -36,7 +36,9 @@ public class PlayerShadow : MonoBehaviour {
 	}
 
 	void OnDisable() {
-
+		EventManager.OnLevelSelected -= HandleLevelSelected;
+		EventManager.OnPlayerAnimationEnterEnded -= HandlePlayerAnimationEnterEnded;
+		EventManager.OnPlayerAnimationStarted -= HandlePlayerAnimationStarted;
 	}
 
 	/// <summary>

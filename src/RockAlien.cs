@@ -119,8 +119,6 @@ public class RockAlien : CollideableBase
 			} break;
 
 			case State.MOVING:{
-				// m_moveDuration is only set when Speed is non-zero; with zero speed it keeps its
-				// earlier value.
 				float t = m_timer / m_moveDuration;
 				t = t > 1f ? 1f : t;
 				
@@ -169,9 +167,8 @@ public class RockAlien : CollideableBase
 			} break;
 			
 			case State.MOVING:{
-				// Zero speed skips the sound, animation and movement setup, yet the state is
-				// already MOVING.
-				if( m_speed == 0f ) return;
+				// Zero speed skips the sound, animation and movement: the alien idles where it is.
+				if( m_speed == 0f ){ SetState( State.IDLE ); return; }
 				
 				audio.clip = m_moveSound;
 				audio.loop = true;

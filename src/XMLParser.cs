@@ -31,9 +31,9 @@ public static partial class XMLParser {
             // A missing attribute, or a node with no attribute collection, throws here. The catch
             // turns that into false with result 0.
             XmlAttribute attrib = node.Attributes[attributeName];
-            // Parsing uses the current culture's number format. Empty, malformed or out-of-range
-            // text ends as false.
-            result = System.Single.Parse(attrib.InnerText);
+            // Data is written with a dot decimal, whatever the machine's culture. Empty, malformed
+            // or out-of-range text ends as false.
+            result = System.Single.Parse(attrib.InnerText, System.Globalization.CultureInfo.InvariantCulture);
         } catch {
             return false;
         }

@@ -36,7 +36,7 @@ public static partial class XMLParser {
             if (parts.Length != count) return false;
             result = new float[count];
             for (int i = 0; i < count; i++) {
-                result[i] = System.Single.Parse(parts[i]);
+                result[i] = System.Single.Parse(parts[i], System.Globalization.CultureInfo.InvariantCulture);
             }
         } catch {
             result = null;

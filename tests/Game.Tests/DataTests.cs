@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using Boomlagoon.JSON;
 using UnityEngine;
@@ -43,6 +44,18 @@ public class DataTests : GameTest
         Assert.True(XMLParser.GetVector2(Node("<n p=\"-1,12\"/>"), "p", out v2));
         Assert.Equal(new Vector2(-1f, 12f), v2);
         Assert.False(XMLParser.GetVector2(Node("<n/>"), "p", out v2));
+
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a comma decimal machine reads the same data
+        try
+        {
+            float f;
+            Assert.True(XMLParser.GetFloat(Node("<n f=\"1.5\"/>"), "f", out f));
+            Assert.Equal(1.5f, f);
+            Assert.True(XMLParser.GetVector3(Node("<n v=\"1,2.5,-3\"/>"), "v", out v3));
+            Assert.Equal(new Vector3(1f, 2.5f, -3f), v3);
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]

@@ -415,6 +415,17 @@ public class MenuTests : GameTest
         Assert.Empty(ChartboostAds.Shown);
     }
 
+    // Job 20 rule: a provider without weight gets no ad beside one that has it.
+    [Fact]
+    public void AProviderWithoutWeightGetsNoAd()
+    {
+        Scenes.Config(c => { c["admediator"]["frequency"] = 0; c["applifier"]["probability"] = 0; });
+        BootScene scene = MainMenu();
+        scene.Managers.GetComponent<AdMediator>().ManualShow("LevelEndScreen");
+        Assert.Equal(new[] { "main_menu", "level_end" }, ChartboostAds.Shown);
+        Assert.Empty(UnityAds.Shown);
+    }
+
     // Job 21: the shipped config shows the more-games button, whose click shows the placement;
     // disabled in the config, the button stays hidden, also when the main menu is shown again.
     [Fact]

@@ -123,7 +123,7 @@ public class OutcomeTests : GameTest
     [Fact]
     public void AliensZitsAndHoveringPlatformsMoveOnTheirOwn()
     {
-        Play("<rockalien position=\"-1,36\" target=\"-1,30\" speed=\"6\" radius=\"12\"/><worm position=\"1,38\" target=\"1,18\" speed=\"1\"/>" +
+        Play("<rockalien position=\"-1,36\" target=\"-1,30\" speed=\"6\" radius=\"12\"/><rockalien position=\"1,38\" target=\"1,30\" speed=\"0\" radius=\"12\"/><worm position=\"1,38\" target=\"1,18\" speed=\"1\"/>" +
              "<deer position=\"1,30\" speed=\"1\"/><zit position=\"-1,10\" interval=\"0.3\" duration=\"0.3\"/>" +
              "<hover position=\"-1,4\" target=\"-1,6\" speed=\"4\" interval=\"0.1\" loop=\"true\"/>");
         RockAlien alien = Live<RockAlien>();
@@ -143,6 +143,8 @@ public class OutcomeTests : GameTest
         }, 8f));
         Assert.InRange(wokeAt, 24f, 25f); // within 12 of the alien
         Assert.Equal(-1f, alien.transform.position.x, 3);
+        RockAlien still = UnityEngine.Object.FindObjectsOfType(typeof(RockAlien)).Cast<RockAlien>().Where(a => a.Alive && a.Speed == 0f).OrderBy(a => a.transform.position.z).First();
+        Assert.Equal(new Vector3(1f, 0f, 38f), still.transform.position); // woken, but without speed it stays
         Assert.Equal(new HashSet<float> { 1f, 3f }, heights);
         Assert.Contains(4f, hoverZ);
         Assert.Contains(6f, hoverZ);

@@ -232,6 +232,10 @@ public class PlayTests : GameTest
         Assert.True(jump.Sliding);
         Host.Advance(1f);
         Assert.False(jump.Sliding);
+
+        Host.PressKey(KeyCode.UpArrow); // at a high frame rate each frame rises less than the ground reach
+        Host.Advance(0.3f, 1f / 1000f);
+        Assert.InRange(runner.position.y, 0.8f, 1f);
     }
 
     [Fact]
@@ -315,9 +319,11 @@ public class PlayTests : GameTest
     [Fact]
     public void MagnetPullsSideLaneCoinsOnlyWithinItsRange()
     {
-        BootScene scene = Play(Chunk("<magnet position=\"0,2\"/><coin position=\"1,14\"/>", "Terrain/Grassy40"));
+        BootScene scene = Play(Chunk("<magnet position=\"0,2\"/><coin position=\"1,14\"/>", "Terrain/Grassy40"), null,
+            "[{\"type\":\"distance\",\"target\":1000},{\"type\":\"collection\",\"item\":\"magnet\",\"target\":1}]");
         Player player = scene.Player;
         RunTo(player, 9.5f);
+        Assert.True(scene.Level.WinConditions[1].Complete);
         Assert.Contains(Live<PickupCoin>(), c => c.transform.position == new Vector3(1f, 1f, 14f));
         Transform icon = scene.UIRoot.transform.Find("GameScreen/HUD/Powerups/PowerupMagnet");
         Assert.Equal(1f, icon.GetComponent<UISprite>().alpha);
@@ -391,6 +397,7 @@ public class PlayTests : GameTest
         Player player = scene.Player;
         Renderer model = player.GetComponentInChildren<Renderer>();
         Assert.True(Host.StepUntil(() => !model.enabled, 2f));
+        Assert.True(player.Inventory.HasItem(PickupTypes.TELEPORTER));
         float start = player.transform.position.z;
         Assert.True(Host.StepUntil(() => player.transform.position.y >= 2.2f, 1f));
         Assert.Equal(start, player.transform.position.z, 3);
