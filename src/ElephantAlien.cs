@@ -30,6 +30,7 @@ public class ElephantAlien : CollideableBase
     private float m_radius;
     private Player m_player;
     private AudioSource m_audio;
+    private bool m_audioPaused;
     private State m_state;
 
     /////////////////////////////////////////////////////////////////////////////////////////////////////
@@ -297,17 +298,19 @@ public class ElephantAlien : CollideableBase
     ///
     private void OnGamePaused(bool paused)
     {
-        // The null checks guard against events arriving after destruction. Unpausing calls Play
-        // even for clips that never played.
+        // The null checks guard against events arriving after destruction. Unpausing resumes only
+        // a sound that the pause stopped.
         if (this != null && audio != null)
         {
             if (paused && audio.isPlaying)
             {
                 audio.Pause();
+                m_audioPaused = true;
             }
-            else if (!paused)
+            else if (!paused && m_audioPaused)
             {
                 audio.Play();
+                m_audioPaused = false;
             }
         }
     }

@@ -102,9 +102,9 @@ public class GoalBase
 
     public virtual Boolean FromJSON( JSONObject json )
     {
-        // JSON gives no signal time, so m_signalTime stays 0 and Signal is true as soon as any
-        // progress exists.
+        // Signal is optional, as in XML, and defaults to 0.9.
         m_targetValue = (float)json.GetNumber( "target" ); 
+        try { m_signalTime = (float)json.GetNumber( "signal" ); } catch { m_signalTime = DEFAULT_SIGNAL_TIME; }
         return true;
     }
     

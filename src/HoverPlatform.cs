@@ -70,9 +70,9 @@ public class HoverPlatform : CollideableBase
 		audio.loop = true;
 		audio.Play();
 
-		// Movement only starts when a target differs from the origin; with equal vectors the
-		// platform just plays its idle sound and stays put.
-		if( m_moveTarget != m_moveOrigin ){
+		// Movement only starts when a target differs from the spawn position; with equal vectors
+		// the platform just plays its idle sound and stays put.
+		if( m_moveTarget != transform.localPosition ){
 			// set state to interval which has some logic to start
 			// the movement process to the designated target position
 			SetState( State.INTERVAL );

@@ -248,15 +248,13 @@ public class Level : MonoBehaviour
 			
 			case State.INGAME:
 				UpdateLevelGoals();
-				// Win is tested before lose within the same frame. When both pass, the lose branch
-				// runs second, overwrites m_conclusion with LOSE and leaves the state at
-				// OUTRO_LOSE.
+				// Win is tested before lose within the same frame. When both pass, the win stands.
 				if (TestWinConditions()) 
 				{
 					m_conclusion = global::LevelConclusion.WIN;
 					SetState(State.OUTRO_WIN);
 				}
-				if (TestLoseConditions()) 
+				else if (TestLoseConditions()) 
 				{
 					m_conclusion = global::LevelConclusion.LOSE;
 					SetState(State.OUTRO_LOSE);

@@ -228,14 +228,15 @@ public class OutcomeTests : GameTest
     }
 
     [Fact]
-    public void WinAndLimitReachedInTheSameFrameLose()
+    public void WinAndLimitReachedInTheSameFrameWin()
     {
         Play("", "[{\"type\":\"time\",\"target\":1}]", "[{\"type\":\"time\",\"target\":1}]");
 
         Assert.True(Host.StepUntil(() => m_log.Any(e => e.StartsWith("outro")), 3f));
-        Assert.Equal(LevelConclusion.LOSE, L.Conclusion);
+        Assert.Equal(LevelConclusion.WIN, L.Conclusion);
+        Assert.Equal(new[] { "outro WIN" }, m_log.Where(e => e.StartsWith("outro ")));
         Assert.True(Results());
-        Assert.False(Ui("EndDialog/ButtonNextLevel").GetComponent<UIImageButton>().isEnabled);
+        Assert.True(Ui("EndDialog/ButtonNextLevel").GetComponent<UIImageButton>().isEnabled);
     }
 
     // Job 16: revive ----------------------------------------------------------------------------
