@@ -306,16 +306,16 @@ public class GameScreen : MenuScreen
                     m_exitAction = ExitAction.BACK_TO_MENU;
                     SetState(State.EXIT);
                 } else if (Input.GetKeyDown(KeyCode.Space)) {
-                    // Space picks the next level when the level was aborted or its data is
-                    // COMPLETE, and a next level exists. Aborted with no next level goes to world
+                    // Space picks the next level when the level was won or its data is
+                    // COMPLETE, and a next level exists. Won with no next level goes to world
                     // selection. Anything else, such as a failed level not yet complete, restarts
                     // it.
-                    if ((m_level.Conclusion == LevelConclusion.ABORT ||
+                    if ((m_level.Conclusion == LevelConclusion.WIN ||
                         WorldManager.GetLevelDataByPath(m_level.LevelPath).LockState == LevelLockState.COMPLETE) &&
                         m_level.HasNextLevel) {
                         m_exitAction = ExitAction.NEXT_LEVEL;
                         SetState(State.EXIT);
-                    } else if (m_level.Conclusion == LevelConclusion.ABORT && !m_level.HasNextLevel) {
+                    } else if (m_level.Conclusion == LevelConclusion.WIN && !m_level.HasNextLevel) {
                         m_exitAction = ExitAction.BACK_TO_WORLD_SELECTION;
                         SetState(State.EXIT);
                     } else {

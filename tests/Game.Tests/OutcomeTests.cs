@@ -184,14 +184,16 @@ public class OutcomeTests : GameTest
         Assert.Equal(LevelLockState.UNLOCKED, Progress("world1/level2").LockState);
     }
 
-    [Fact]
-    public void WinningAWorldsLastLevelUnlocksTheNextWorldAndNextGoesToTheWorldSelect()
+    [Theory]
+    [InlineData("ButtonNextLevel")]
+    [InlineData("Space")]
+    public void WinningAWorldsLastLevelUnlocksTheNextWorldAndNextGoesToTheWorldSelect(string next)
     {
         Scenes.Config(c => c["game"]["levels"]["world1/level3"]["win"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"type\":\"time\",\"target\":0.5}]"));
         Boot("world1/level3");
 
         Assert.True(Results());
-        Click("EndDialog/ButtonNextLevel");
+        if (next == "Space") Key(KeyCode.Space); else Click("EndDialog/" + next);
         Assert.True(Host.StepUntil(() => S.Menu.GetCurrentScreen() is WorldSelectScreen, 3f));
         Assert.Equal(LevelLockState.COMPLETE, Progress("world1/level3").LockState);
         Assert.False(WorldManager.GetWorldById("world2").Locked);
