@@ -20,10 +20,9 @@ public class HUDPowerupDisplay : MonoBehaviour
 	private const float FADEOUT_TIME      = 0.1f;
 
 	/// <summary>
-	/// A signalling icon reports not alive, so the manager may hand its row to another icon while
-	/// it still blinks.
+	/// A signalling icon is still alive, so the manager keeps its row while it blinks.
 	/// </summary>
-	public bool IsAlive { get { return m_state != State.HIDDEN && m_state != State.SIGNAL; } }
+	public bool IsAlive { get { return m_state != State.HIDDEN; } }
 
 	public string m_spriteName       = null;
 	public string m_signalSpriteName = null;

@@ -347,6 +347,22 @@ public class PlayTests : GameTest
     }
 
     [Fact]
+    public void AnIconSignallingItsEndKeepsItsRowFromTheNextPowerupsIcon()
+    {
+        BootScene scene = Play(Chunk("<multiplier position=\"0,2\"/><magnet position=\"0,17\"/>", "Terrain/Grassy40"),
+            () => Powerup("multiplier", "{\"duration\":2,\"value\":1}"));
+        PowerupMultiplier multiplier = null;
+        bool signalling = false;
+        EventManager.OnMultiplierPowerupStarted += m => multiplier = m;
+        EventManager.OnMagnetPowerupStarted += m => signalling = multiplier.Active && multiplier.Signal;
+        RunTo(scene.Player, 18f);
+        Assert.True(signalling);
+        Transform icons = scene.UIRoot.transform.Find("GameScreen/HUD/Powerups");
+        Assert.Equal(Vector3.zero, icons.Find("PowerupMultiplier").localPosition);
+        Assert.Equal(new Vector3(0f, 140f, 0f), icons.Find("PowerupMagnet").localPosition);
+    }
+
+    [Fact]
     public void ARestartEndsARunningMultiplier()
     {
         BootScene scene = Play(Chunk("<coin position=\"0,4\"/><multiplier position=\"0,6\"/>"),
