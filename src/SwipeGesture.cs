@@ -113,7 +113,7 @@ public class SwipeGesture : MonoBehaviour
     {
         // The average of the recorded history is used as the swipe vector.
         Vector3 vector3History = m_touchPositionsHistory.GetAverage(HISTORY_SAMPLE_TIME);
-        float fVelocity = Mathf.Abs((((vector3History.x + vector3History.y) / 2f) * m_time));
+        float fVelocity = Mathf.Abs((((vector3History.x + vector3History.y) / 2f) / m_time));
         if (fVelocity >= this.m_minVelocity)
         {
             Vector2 vector2_1 = new Vector2(Mathf.Abs((float)(vector3History.x / m_runTimeDPI)), Mathf.Abs((float)(vector3History.y / m_runTimeDPI)));

@@ -251,7 +251,7 @@ public class PlayTests : GameTest
     [Fact]
     public void SwipesMapByTheirAngleAndADoubleTapActivates()
     {
-        Scenes.Boot();
+        BootScene scene = Scenes.Boot();
         List<InputAction> actions = new List<InputAction>();
         EventManager.OnInputEvent += actions.Add;
         Vector2 centre = new Vector2(640f, 360f);
@@ -285,6 +285,19 @@ public class PlayTests : GameTest
         taps(1);
         taps(2);
         Assert.Equal(new[] { InputAction.LEFT, InputAction.RIGHT, InputAction.JUMP, InputAction.SLIDE, InputAction.ACTIVATE }, actions);
+
+        // With a minimum velocity the quick swipe still passes, and a slow drag as long does not.
+        foreach (SwipeGesture gesture in scene.Managers.GetComponents<SwipeGesture>()) gesture.m_minVelocity = 500f;
+        actions.Clear();
+        swipe(new Vector2(-150f, 0f));
+        for (int i = 0; i <= 48; i++)
+        {
+            Host.SetTouches(centre + new Vector2(150f * i / 48f, 0f));
+            Host.Step();
+        }
+        Host.SetTouches();
+        Host.Advance(0.5f);
+        Assert.Equal(new[] { InputAction.LEFT }, actions);
     }
 
     // Job 13 ---------------------------------------------------------------------------------
