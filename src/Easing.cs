@@ -135,9 +135,9 @@ public class Easing
 				float a = change;
 				float s = p / 4.0f;
 				
-				// currentTime is not normalised here: it is raw time minus 1, so the curve depends
-				// on the units of totalTime.
-				return -(a * Mathf.Pow(2.0f, 10.0f * (currentTime -= 1.0f)) * Mathf.Sin((currentTime * totalTime - s) * (2.0f * Mathf.PI) / p)) + start;
+				// currentTime becomes the 0 to 1 fraction minus 1, so the curve is the same for any
+				// totalTime.
+				return -(a * Mathf.Pow(2.0f, 10.0f * (currentTime = currentTime / totalTime - 1.0f)) * Mathf.Sin((currentTime * totalTime - s) * (2.0f * Mathf.PI) / p)) + start;
 			}
 
 			case EasingType.OUT_ELASTIC:
@@ -146,7 +146,7 @@ public class Easing
 				float a = change;
 				float s = p / 4.0f;
 
-				return a * Mathf.Pow(2.0f, -10.0f * currentTime) * Mathf.Sin((currentTime * totalTime - s) * (2.0f * Mathf.PI) / p) + change + start;
+				return a * Mathf.Pow(2.0f, -10.0f * (currentTime /= totalTime)) * Mathf.Sin((currentTime * totalTime - s) * (2.0f * Mathf.PI) / p) + change + start;
 			}
 
 			case EasingType.IN_OUT_ELASTIC:
@@ -155,8 +155,8 @@ public class Easing
 				float a = change;
 				float s = p / 4.0f;
 
-				// Compares raw time with 1, not with half of totalTime.
-				if (currentTime < 1.0f)
+				// Halves the time so t runs 0 to 2, as the other in-out easings do.
+				if ((currentTime /= totalTime / 2.0f) < 1.0f)
 				{
 					return -0.5f * (a * Mathf.Pow(2.0f, 10.0f * (currentTime -= 1.0f)) * Mathf.Sin((currentTime * totalTime - s) * (2.0f * Mathf.PI) / p)) + start;
 				}

@@ -61,6 +61,22 @@ public class DataTests : GameTest
     }
 
     [Fact]
+    public void ElasticEasingsKeepTheirCurveWhateverTheDuration()
+    {
+        foreach (EasingType type in new[] { EasingType.IN_ELASTIC, EasingType.OUT_ELASTIC, EasingType.IN_OUT_ELASTIC })
+        {
+            for (int i = 1; i < 10; i++)
+            {
+                float one = Easing.Apply(0f, 1f, i / 10f, 1f, type);
+                Assert.InRange(one, -0.5f, 1.5f);
+                Assert.Equal(one, Easing.Apply(0f, 1f, i / 5f, 2f, type), 3);
+                Assert.Equal(one, Easing.Apply(0f, 1f, i * 0.3f, 3f, type), 3);
+            }
+        }
+        Assert.Equal(0.5f, Easing.Apply(0f, 1f, 1.5f, 3f, EasingType.IN_OUT_ELASTIC), 3); // half-way
+    }
+
+    [Fact]
     public void WeightedChoiceFollowsTheWeights()
     {
         ProbabilitySet set = new ProbabilitySet();
