@@ -101,7 +101,7 @@ public class TweenBatch : MonoBehaviour
 			tween.PlayReverse();
 		}
 
-		m_completeValue = -1.0f;
+		m_completeValue = 0.0f;
 	}
 
 	// Complete mode - all.

@@ -109,6 +109,19 @@ public class PresentationTests : GameTest
     }
 
     [Fact]
+    public void ATweenBatchCompletesWhenItsTweensEndForwardOrInReverse()
+    {
+        GameObject star = new GameObject("Star");
+        star.AddComponent<TweenRotation>().duration = 0.1f;
+        TweenBatch batch = star.AddComponent<TweenBatch>();
+        batch.PlayForward();
+        Assert.True(Host.StepUntil(() => batch.Complete, 1f));
+        batch.PlayReverse();
+        Assert.False(batch.Complete);
+        Assert.True(Host.StepUntil(() => batch.Complete, 1f));
+    }
+
+    [Fact]
     public void TextureLoaderPicksTheTextureSetAndFrameRateByMemoryThenLoadsTheGame()
     {
         Texture2D low = new Texture2D(256, 256), high = new Texture2D(1024, 1024);
