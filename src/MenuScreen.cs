@@ -27,8 +27,12 @@ public class MenuScreen : MonoBehaviour
     public virtual void Start()
     {
         m_lastUpdate = Time.realtimeSinceStartup;
-        // Screens start hidden; only SetScreen or Back makes one visible.
-        Hide();
+        // Screens start hidden; only SetScreen or Back makes one visible, so a screen the manager
+        // already showed stays shown.
+        if (m_menuManager.GetCurrentScreen() != this)
+        {
+            Hide();
+        }
     }
 
     public virtual void OnEnable()

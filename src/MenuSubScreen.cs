@@ -33,9 +33,9 @@ public class MenuSubScreen : MonoBehaviour
         }
 
         List<MonoBehaviour> scripts = new List<MonoBehaviour>();
-        // Only the first UIAnchor found is disabled; if there is none, a null entry is added and
-        // setting enabled on it throws.
-        scripts.Add(GetComponentInChildren<UIAnchor>());
+        // Only the first UIAnchor found is disabled; a sub-screen without one adds none.
+        UIAnchor anchor = GetComponentInChildren<UIAnchor>();
+        if (anchor != null) scripts.Add(anchor);
         foreach (MonoBehaviour script in scripts)
         {
             script.enabled = false;

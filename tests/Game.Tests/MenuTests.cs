@@ -82,6 +82,27 @@ public class MenuTests : GameTest
         Reach<WorldSelectScreen>(scene);
     }
 
+    // Job 4: a manager that starts before its first screen, which has a sub-screen without an anchor.
+    [Fact]
+    public void AScreenShownBeforeItsStartStaysShownAndASubScreenWithoutAnAnchorRegisters()
+    {
+        GameObject ui = Child(null, "UI");
+        ui.SetActive(false);
+        MenuManager manager = ui.AddComponent<MenuManager>();
+        manager.firstScreen = "Screen";
+        MenuScreen screen = Child(ui, "Screen").AddComponent<MenuScreen>();
+        GameObject sub = Child(screen.gameObject, "Sub");
+        sub.AddComponent<UIDraggablePanel>();
+        sub.AddComponent<MenuSubScreen>().m_parentScreen = screen;
+        ui.SetActive(true);
+        Host.Step();
+        Assert.Same(screen, manager.GetCurrentScreen());
+        Assert.Equal(-50f, screen.transform.localPosition.z);
+        Assert.True(sub.activeInHierarchy);
+        screen.Hide();
+        Assert.False(sub.activeSelf); // hidden with its screen, so it registered
+    }
+
     // Job 4: credits.
     [Fact]
     public void AboutShowsTheCreditsUntilEscapeOrAnyKey()
