@@ -55,7 +55,11 @@ public class PopupBase
 
     public virtual void Show()
     {
-        SetState(State.SHOWING);
+        // A second Show keeps the states saved by the first, so Hide still restores them.
+        if (m_state != State.SHOWING)
+        {
+            SetState(State.SHOWING);
+        }
     }
 
     public virtual void Hide()
@@ -142,8 +146,6 @@ public class PopupBase
                 {
                     foreach (Collider collider in new List<Collider>(m_colliders.Keys))
                     {
-                        // Showing twice in a row saves the already disabled states, and the later
-                        // Hide leaves every collider disabled.
                         m_colliders[collider] = collider.enabled;
                         collider.enabled = false;
                     }

@@ -103,6 +103,23 @@ public class MenuTests : GameTest
         Assert.False(sub.activeSelf); // hidden with its screen, so it registered
     }
 
+    // Menus: a popup turns off the controls beneath it while shown, and Hide gives them back.
+    [Fact]
+    public void APopupShownTwiceStillGivesBackTheControlsBeneathOnHide()
+    {
+        GameObject screen = Child(null, "Screen");
+        BoxCollider button = Child(screen, "Button").AddComponent<BoxCollider>();
+        BoxCollider off = Child(screen, "Off").AddComponent<BoxCollider>();
+        off.enabled = false;
+        PopupBase popup = new PopupBase(screen, string.Empty);
+        popup.Show();
+        Assert.False(button.enabled);
+        popup.Show();
+        popup.Hide();
+        Assert.True(button.enabled);
+        Assert.False(off.enabled);
+    }
+
     // Job 4: credits.
     [Fact]
     public void AboutShowsTheCreditsUntilEscapeOrAnyKey()
