@@ -26,7 +26,8 @@ public class MenuManager : MonoBehaviour
 
     public void Awake()
     {
-        // The manager survives scene loads, and screens registered earlier stay in its dictionary.
+        // The manager survives scene loads; the screens of a scene loaded again register again and
+        // replace the earlier ones of the same name.
         DontDestroyOnLoad(gameObject);
     }
 
@@ -46,9 +47,8 @@ public class MenuManager : MonoBehaviour
 
     public void Register(string name, MenuScreen menuScreen)
     {
-        // Dictionary.Add throws on a duplicate name, so two screens whose GameObjects share a name
-        // cannot both register.
-        m_menuScreens.Add(name, menuScreen);
+        // A later screen of the same name replaces the earlier one.
+        m_menuScreens[name] = menuScreen;
     }
 
     public MenuScreen GetCurrentScreen()

@@ -103,6 +103,23 @@ public class MenuTests : GameTest
         Assert.False(sub.activeSelf); // hidden with its screen, so it registered
     }
 
+    // Job 4: the manager outlives a second load of the scene, whose screens register again.
+    [Fact]
+    public void TheScreensOfTheSceneLoadedAgainReplaceTheEarlierOnesInTheManager()
+    {
+        GameObject ui = Child(null, "UI");
+        MenuManager manager = ui.AddComponent<MenuManager>();
+        manager.firstScreen = "Screen";
+        MenuScreen first = Child(ui, "Screen").AddComponent<MenuScreen>();
+        Host.Step();
+        UnityEngine.Object.Destroy(first.gameObject);
+        Host.Step();
+        MenuScreen again = Child(ui, "Screen").AddComponent<MenuScreen>();
+        Host.Step();
+        Assert.Same(again, manager.GetScreen("Screen"));
+        Assert.Same(again, manager.GetCurrentScreen());
+    }
+
     // Menus: a popup turns off the controls beneath it while shown, and Hide gives them back.
     [Fact]
     public void APopupShownTwiceStillGivesBackTheControlsBeneathOnHide()
