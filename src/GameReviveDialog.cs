@@ -84,13 +84,14 @@ public class GameReviveDialog : MonoBehaviour, IDialog
 		switch (state)
 		{
 		case State.ENTER:
-			// The slide starts from its end point so the first frame does not jump.
-			transform.position = OUT_POSITION;
+			// The dialog is put at the slide's start, in the same local units, so the first frame
+			// does not jump.
+			transform.localPosition = OUT_POSITION;
 			m_timeProgress.value = m_level.ReviveTimeout;
 			m_revivesLabel.text = m_player.Inventory.ItemCount(PickupTypes.LIFEORB).ToString();
 			break;
 		case State.EXIT:
-			transform.position = IN_POSITION;
+			transform.localPosition = IN_POSITION;
 			break;
 		case State.OUT:
 			NGUITools.SetActive(gameObject, false);

@@ -33,8 +33,8 @@ public class MenuManager : MonoBehaviour
 
     public void Start()
     {
-        // A null first screen passes this check and reaches SetScreen, which logs an error for it.
-        if (m_firstScreen != string.Empty)
+        // An unset first screen, empty or null as on a manager added at runtime, shows nothing.
+        if (!string.IsNullOrEmpty(m_firstScreen))
         {
             SetScreen(m_firstScreen, m_firstScreenParam);
         }
