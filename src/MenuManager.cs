@@ -26,14 +26,15 @@ public class MenuManager : MonoBehaviour
 
     public void Awake()
     {
-        // The manager survives scene loads, and screens registered earlier stay in its dictionary.
+        // The manager survives scene loads; the screens of a scene loaded again register again and
+        // replace the earlier ones of the same name.
         DontDestroyOnLoad(gameObject);
     }
 
     public void Start()
     {
-        // A null first screen passes this check and reaches SetScreen, which logs an error for it.
-        if (m_firstScreen != string.Empty)
+        // An unset first screen, empty or null as on a manager added at runtime, shows nothing.
+        if (!string.IsNullOrEmpty(m_firstScreen))
         {
             SetScreen(m_firstScreen, m_firstScreenParam);
         }
@@ -46,9 +47,8 @@ public class MenuManager : MonoBehaviour
 
     public void Register(string name, MenuScreen menuScreen)
     {
-        // Dictionary.Add throws on a duplicate name, so two screens whose GameObjects share a name
-        // cannot both register.
-        m_menuScreens.Add(name, menuScreen);
+        // A later screen of the same name replaces the earlier one.
+        m_menuScreens[name] = menuScreen;
     }
 
     public MenuScreen GetCurrentScreen()

@@ -82,6 +82,61 @@ public class MenuTests : GameTest
         Reach<WorldSelectScreen>(scene);
     }
 
+    // Job 4: a manager that starts before its first screen, which has a sub-screen without an anchor.
+    [Fact]
+    public void AScreenShownBeforeItsStartStaysShownAndASubScreenWithoutAnAnchorRegisters()
+    {
+        GameObject ui = Child(null, "UI");
+        ui.SetActive(false);
+        MenuManager manager = ui.AddComponent<MenuManager>();
+        manager.firstScreen = "Screen";
+        MenuScreen screen = Child(ui, "Screen").AddComponent<MenuScreen>();
+        GameObject sub = Child(screen.gameObject, "Sub");
+        sub.AddComponent<UIDraggablePanel>();
+        sub.AddComponent<MenuSubScreen>().m_parentScreen = screen;
+        ui.SetActive(true);
+        Host.Step();
+        Assert.Same(screen, manager.GetCurrentScreen());
+        Assert.Equal(-50f, screen.transform.localPosition.z);
+        Assert.True(sub.activeInHierarchy);
+        screen.Hide();
+        Assert.False(sub.activeSelf); // hidden with its screen, so it registered
+    }
+
+    // Job 4: the manager outlives a second load of the scene, whose screens register again.
+    [Fact]
+    public void TheScreensOfTheSceneLoadedAgainReplaceTheEarlierOnesInTheManager()
+    {
+        GameObject ui = Child(null, "UI");
+        MenuManager manager = ui.AddComponent<MenuManager>();
+        manager.firstScreen = "Screen";
+        MenuScreen first = Child(ui, "Screen").AddComponent<MenuScreen>();
+        Host.Step();
+        UnityEngine.Object.Destroy(first.gameObject);
+        Host.Step();
+        MenuScreen again = Child(ui, "Screen").AddComponent<MenuScreen>();
+        Host.Step();
+        Assert.Same(again, manager.GetScreen("Screen"));
+        Assert.Same(again, manager.GetCurrentScreen());
+    }
+
+    // Menus: a popup turns off the controls beneath it while shown, and Hide gives them back.
+    [Fact]
+    public void APopupShownTwiceStillGivesBackTheControlsBeneathOnHide()
+    {
+        GameObject screen = Child(null, "Screen");
+        BoxCollider button = Child(screen, "Button").AddComponent<BoxCollider>();
+        BoxCollider off = Child(screen, "Off").AddComponent<BoxCollider>();
+        off.enabled = false;
+        PopupBase popup = new PopupBase(screen, string.Empty);
+        popup.Show();
+        Assert.False(button.enabled);
+        popup.Show();
+        popup.Hide();
+        Assert.True(button.enabled);
+        Assert.False(off.enabled);
+    }
+
     // Job 4: credits.
     [Fact]
     public void AboutShowsTheCreditsUntilEscapeOrAnyKey()

@@ -255,7 +255,7 @@ public class PlayTests : GameTest
     [Fact]
     public void SwipesMapByTheirAngleAndADoubleTapActivates()
     {
-        Scenes.Boot();
+        BootScene scene = Scenes.Boot();
         List<InputAction> actions = new List<InputAction>();
         EventManager.OnInputEvent += actions.Add;
         Vector2 centre = new Vector2(640f, 360f);
@@ -289,6 +289,19 @@ public class PlayTests : GameTest
         taps(1);
         taps(2);
         Assert.Equal(new[] { InputAction.LEFT, InputAction.RIGHT, InputAction.JUMP, InputAction.SLIDE, InputAction.ACTIVATE }, actions);
+
+        // With a minimum velocity the quick swipe still passes, and a slow drag as long does not.
+        foreach (SwipeGesture gesture in scene.Managers.GetComponents<SwipeGesture>()) gesture.m_minVelocity = 500f;
+        actions.Clear();
+        swipe(new Vector2(-150f, 0f));
+        for (int i = 0; i <= 48; i++)
+        {
+            Host.SetTouches(centre + new Vector2(150f * i / 48f, 0f));
+            Host.Step();
+        }
+        Host.SetTouches();
+        Host.Advance(0.5f);
+        Assert.Equal(new[] { InputAction.LEFT }, actions);
     }
 
     // Job 13 ---------------------------------------------------------------------------------
@@ -350,6 +363,22 @@ public class PlayTests : GameTest
         Assert.Equal(3, player.Score.GemsCollected);
         Assert.Equal(3, player.Score.Score);
         Assert.Equal(0f, icon.alpha);
+    }
+
+    [Fact]
+    public void AnIconSignallingItsEndKeepsItsRowFromTheNextPowerupsIcon()
+    {
+        BootScene scene = Play(Chunk("<multiplier position=\"0,2\"/><magnet position=\"0,17\"/>", "Terrain/Grassy40"),
+            () => Powerup("multiplier", "{\"duration\":2,\"value\":1}"));
+        PowerupMultiplier multiplier = null;
+        bool signalling = false;
+        EventManager.OnMultiplierPowerupStarted += m => multiplier = m;
+        EventManager.OnMagnetPowerupStarted += m => signalling = multiplier.Active && multiplier.Signal;
+        RunTo(scene.Player, 18f);
+        Assert.True(signalling);
+        Transform icons = scene.UIRoot.transform.Find("GameScreen/HUD/Powerups");
+        Assert.Equal(Vector3.zero, icons.Find("PowerupMultiplier").localPosition);
+        Assert.Equal(new Vector3(0f, 140f, 0f), icons.Find("PowerupMagnet").localPosition);
     }
 
     [Fact]
