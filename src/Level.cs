@@ -37,7 +37,7 @@ public class Level : MonoBehaviour
 	private LevelGenerator m_generator;
 	private Player m_player;
 	private ValueGradient m_speed;
-	private global::LevelConclusion m_conclusion;
+	private LevelConclusion m_conclusion;
 
 	// Level Status Information
 	private Chunk m_lastActiveChunk;
@@ -83,14 +83,6 @@ public class Level : MonoBehaviour
 	private State m_state;
 	private float m_timer;
 
-	public enum LevelConclusion
-	{
-		WIN,
-		LOSE,
-		CRASH,
-		ABORT,
-	}
-	
 	// Properties /////////////////////////////////////////////////////////////////////
 
 	public ValueGradient SpeedCurve
@@ -98,7 +90,7 @@ public class Level : MonoBehaviour
 		get { return m_speed; }
 	}
 	
-	public global::LevelConclusion Conclusion 
+	public LevelConclusion Conclusion 
 	{ 
 		get { return m_conclusion; }
 	}
@@ -251,12 +243,12 @@ public class Level : MonoBehaviour
 				// Win is tested before lose within the same frame. When both pass, the win stands.
 				if (TestWinConditions()) 
 				{
-					m_conclusion = global::LevelConclusion.WIN;
+					m_conclusion = LevelConclusion.WIN;
 					SetState(State.OUTRO_WIN);
 				}
 				else if (TestLoseConditions()) 
 				{
-					m_conclusion = global::LevelConclusion.LOSE;
+					m_conclusion = LevelConclusion.LOSE;
 					SetState(State.OUTRO_LOSE);
 				}
 				break;
@@ -497,7 +489,7 @@ public class Level : MonoBehaviour
 		// time scale is 0, are ignored.
 		if (m_state == State.INGAME)
 		{
-			m_conclusion = global::LevelConclusion.CRASH;
+			m_conclusion = LevelConclusion.CRASH;
 			
 			if (m_player.HasItem(PickupTypes.LIFEORB))
 			{
@@ -584,7 +576,7 @@ public class Level : MonoBehaviour
 	public void Abort()
 	{
 		// This only records the conclusion. The state and the outro sequence are left unchanged.
-		m_conclusion = global::LevelConclusion.ABORT;
+		m_conclusion = LevelConclusion.ABORT;
 	}
 	
 	// called from player.cs
