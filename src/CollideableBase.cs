@@ -57,7 +57,7 @@ public class CollideableBase : GameEntity
 
 		// play SFX
 		if( m_breakSFX.Length > 0 && audio != null ){
-			audio.volume = AudioManager.SoundEnabled ? 0.6f : 0f;
+			audio.volume = AudioManager.SoundEnabled ? AudioManager.ENABLED_SOUND_VOLUME : 0f;
 			audio.clip = m_breakSFX[Random.Range(0, m_breakSFX.Length)];
 			audio.Play();
 		}
@@ -78,7 +78,7 @@ public class CollideableBase : GameEntity
 
 		// play SFX
 		if( m_crushSFX.Length > 0 && audio != null ){
-			audio.volume = AudioManager.SoundEnabled ? 0.6f : 0f;
+			audio.volume = AudioManager.SoundEnabled ? AudioManager.ENABLED_SOUND_VOLUME : 0f;
 			audio.clip = m_crushSFX[Random.Range(0, m_crushSFX.Length)];
 			audio.Play();
 		}

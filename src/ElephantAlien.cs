@@ -112,7 +112,7 @@ public class ElephantAlien : CollideableBase
 
         if(m_audio)
         {
-            m_audio.volume = AudioManager.SoundEnabled ? 0.6f : 0.0f;
+            m_audio.volume = AudioManager.SoundEnabled ? AudioManager.ENABLED_SOUND_VOLUME : 0.0f;
         }
 
         // The speed must be set before instantiation, because the state is chosen only here.

@@ -65,7 +65,7 @@ public class HoverPlatform : CollideableBase
 
 		// Volume is fixed when the object spawns, so toggling sound later does not change this
 		// clip until the next spawn.
-		audio.volume = AudioManager.SoundEnabled ? 0.6f : 0f;
+		audio.volume = AudioManager.SoundEnabled ? AudioManager.ENABLED_SOUND_VOLUME : 0f;
 		audio.clip = m_idleSound;
 		audio.loop = true;
 		audio.Play();

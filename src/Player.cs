@@ -169,7 +169,7 @@ public class Player : GameEntity
 
         m_timer += Time.deltaTime;
 
-        audio.volume = AudioManager.SoundEnabled ? 0.6f : 0;
+        audio.volume = AudioManager.SoundEnabled ? AudioManager.ENABLED_SOUND_VOLUME : 0;
 
         switch (m_state)
         {

@@ -94,7 +94,7 @@ public class PlayerAudioHandler : MonoBehaviour
     {
         // Volume is set each frame, so the sound setting and the pause take effect at once. 0.6
         // when enabled, 0 when sound is off or the game is paused.
-        var volume = AudioManager.SoundEnabled ? 0.6f : 0.0f;
+        var volume = AudioManager.SoundEnabled ? AudioManager.ENABLED_SOUND_VOLUME : 0.0f;
         volume = Game.paused ? 0.0f : volume;
 
         m_loopingAudio.volume = volume;

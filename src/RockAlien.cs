@@ -80,7 +80,7 @@ public class RockAlien : CollideableBase
 	{
 		base.OnInstantiated();
 
-		audio.volume = AudioManager.SoundEnabled ? 0.6f : 0f;
+		audio.volume = AudioManager.SoundEnabled ? AudioManager.ENABLED_SOUND_VOLUME : 0f;
 
 		SetState( State.WAITING );
 	}
