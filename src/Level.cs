@@ -551,9 +551,8 @@ public class Level : MonoBehaviour
 		ResourcePool.PreloadResource("Obstacles/Wall", 15);
 		ResourcePool.PreloadResource("Obstacles/WallB", 15);
 		
-		// The badge pool matches TOTAL_BADGES (3).
 		ResourcePool.PreloadResource("Pickups/Coin1", 200);
-		ResourcePool.PreloadResource("Pickups/Badge", 3);
+		ResourcePool.PreloadResource("Pickups/Badge", TOTAL_BADGES);
 		ResourcePool.PreloadResource("Pickups/Magnet", 15);
 		ResourcePool.PreloadResource("Pickups/Multiplier", 2);
 		ResourcePool.PreloadResource("Pickups/TimeWarp", 2);
