@@ -115,8 +115,8 @@ public class PlayerPowerupHandler : MonoBehaviour {
 	
 	public bool FromJSON(JSONObject json) {
 		// INIT MAGNET POWERUP
-		JSONObject m = json.GetObject("magnet");
-		if (m == null) {
+		JSONObject magnet = json.GetObject("magnet");
+		if (magnet == null) {
 			m_magnetDuration = DEFAULT_MAGNET_DURATION;
 			m_magnetPower = DEFAULT_MAGNET_POWER;
 			m_magnetRange = DEFAULT_MAGNET_RANGE;
@@ -124,53 +124,53 @@ public class PlayerPowerupHandler : MonoBehaviour {
 		else {
 			// Each key falls back to its own default when it is absent or not a number, so one bad
 			// value does not reset the others.
-			try { m_magnetDuration = (float) m.GetNumber("duration"); } catch {
+			try { m_magnetDuration = (float) magnet.GetNumber("duration"); } catch {
 				m_magnetDuration = DEFAULT_MAGNET_DURATION; }
-			try { m_magnetPower = (float) m.GetNumber("power"); } catch {
+			try { m_magnetPower = (float) magnet.GetNumber("power"); } catch {
 				m_magnetPower = DEFAULT_MAGNET_POWER; }
-			try { m_magnetRange = (float) m.GetNumber("range"); } catch {
+			try { m_magnetRange = (float) magnet.GetNumber("range"); } catch {
 				m_magnetRange = DEFAULT_MAGNET_RANGE; }
 		}
 		
 		// INIT MULTIPLIER POWERUP
-		JSONObject m2 = json.GetObject("multiplier");
-		if (m2 == null) {
-			m_multiplierDuration = 10.0f;
+		JSONObject multiplier = json.GetObject("multiplier");
+		if (multiplier == null) {
+			m_multiplierDuration = DEFAULT_MULTIPLIER_DURATION;
 			m_multiplierValue = DEFAULT_MULTIPLIER_VALUE;
 		}
 		else {
-			try { m_multiplierDuration = (float) m2.GetNumber("duration"); } catch {
+			try { m_multiplierDuration = (float) multiplier.GetNumber("duration"); } catch {
 				m_multiplierDuration = DEFAULT_MULTIPLIER_DURATION; }
-			try { m_multiplierValue = (float) m2.GetNumber("value"); } catch {
+			try { m_multiplierValue = (float) multiplier.GetNumber("value"); } catch {
 				m_multiplierValue = DEFAULT_MULTIPLIER_VALUE; }
 		}
 		
 		// INIT TELEPORTER POWERUP
-		JSONObject m3 = json.GetObject("teleporter");
-		if (m3 == null) {
+		JSONObject teleporter = json.GetObject("teleporter");
+		if (teleporter == null) {
 			m_teleporterDistance = DEFAULT_TELEPORTER_DISTANCE;
 			m_teleporterSpeed = DEFAULT_TELEPORTER_SPEED;
 		}
 		else {
-			try { m_teleporterDistance = (float) m3.GetNumber("distance"); } catch {
+			try { m_teleporterDistance = (float) teleporter.GetNumber("distance"); } catch {
 				m_teleporterDistance = DEFAULT_TELEPORTER_DISTANCE; }
-			try { m_teleporterSpeed = (float) m3.GetNumber("speed"); } catch {
+			try { m_teleporterSpeed = (float) teleporter.GetNumber("speed"); } catch {
 				m_teleporterSpeed = DEFAULT_TELEPORTER_SPEED; }
 		}
 		
 		// INIT TIMEWARP POWERUP
-		JSONObject m4 = json.GetObject("timewarp");
-		if (m4 == null) {
+		JSONObject timewarp = json.GetObject("timewarp");
+		if (timewarp == null) {
 			m_timewarpDuration = DEFAULT_TIMEWARP_DURATION;
 			m_timewarpSpeed = DEFAULT_TIMEWARP_SPEED;
 			m_timewarpSideSpeed = DEFAULT_TIMEWARP_SIDESPEED;
 		}
 		else {
-			try { m_timewarpSideSpeed = (float) m4.GetNumber("side-speed"); } catch {
+			try { m_timewarpSideSpeed = (float) timewarp.GetNumber("side-speed"); } catch {
 				m_timewarpSideSpeed = DEFAULT_TIMEWARP_SIDESPEED; }
-			try { m_timewarpSpeed = (float) m4.GetNumber("speed"); } catch {
+			try { m_timewarpSpeed = (float) timewarp.GetNumber("speed"); } catch {
 				m_timewarpSpeed = DEFAULT_TIMEWARP_SPEED; }
-			try { m_timewarpDuration = (float) m4.GetNumber("duration"); } catch {
+			try { m_timewarpDuration = (float) timewarp.GetNumber("duration"); } catch {
 				m_timewarpDuration = DEFAULT_TIMEWARP_DURATION; }
 		}
 		
