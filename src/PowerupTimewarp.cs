@@ -36,7 +36,7 @@ public class PowerupTimewarp : PowerupBase {
 		m_speed = speed;
         m_sideSpeed = sideSpeed;
         m_player = Player.m_instance;
-        m_playerMoveHandler = m_player.GetComponent<PlayerMoveSideHandler>() as PlayerMoveSideHandler;
+        m_playerMoveHandler = m_player.GetComponent<PlayerMoveSideHandler>();
 		SetState(State.SPAWN_EFFECT);
 	}
 
