@@ -703,9 +703,9 @@ public class Level : MonoBehaviour
 	{
 		List<GoalBase> result = new List<GoalBase>();
 		
-		foreach(JSONValue odValue in json)
+		foreach(JSONValue goalValue in json)
 		{
-			JSONObject node = odValue.Obj;
+			JSONObject node = goalValue.Obj;
 			string type = node.GetString("type");
 			GoalBase newGoal;
 			switch (type)

@@ -14,8 +14,8 @@ public class Player : GameEntity
 
     private float m_distance;
 
-    private float m_charachterHeight = 0.36f;
-    private float m_charachterLength = 1f;
+    private float m_characterHeight = 0.36f;
+    private float m_characterLength = 1f;
 
     private float m_runVelocity;
     private float m_giantVelocity;
@@ -129,8 +129,8 @@ public class Player : GameEntity
     {
         m_distance = 0;
 
-        m_jumpHandler.Height = m_charachterHeight;
-        m_jumpHandler.Length = m_charachterLength;
+        m_jumpHandler.Height = m_characterHeight;
+        m_jumpHandler.Length = m_characterLength;
 
         m_previousPosition = transform.position;
         transform.position = m_startingPosition;
@@ -209,7 +209,7 @@ public class Player : GameEntity
                 // Sliding drops the top probe ray, so overhead obstacles above two thirds of the
                 // character height are passed under.
                 int rayCount = m_jumpHandler.Sliding ? 2 : 3;
-                float hdelta = (m_charachterHeight / 3f);
+                float hdelta = (m_characterHeight / 3f);
 
                 // Adds last frame's actual displacement to the probe length so that a frame with a
                 // large jump in position, such as after a revive or teleport, still detects
@@ -290,11 +290,11 @@ public class Player : GameEntity
             // Places the runner REVIVE_CHUNK_END_OFFSET units before the end of the current chunk,
             // after clearing that chunk's entities, so it restarts on empty track; e.g. chunk at z
             // 100 with length 40 gives z 135.
-            float listPos = c.transform.position.z + c.Length - REVIVE_CHUNK_END_OFFSET;
-            transform.position = new Vector3(0, 0, listPos);
+            float reviveZ = c.transform.position.z + c.Length - REVIVE_CHUNK_END_OFFSET;
+            transform.position = new Vector3(0, 0, reviveZ);
             // Distance is set to the world z, so the speed curve resumes at the value for that
             // position.
-            m_distance = listPos;
+            m_distance = reviveZ;
             m_moveHandler.Reset();
         }
 

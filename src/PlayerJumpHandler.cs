@@ -15,8 +15,8 @@ public class PlayerJumpHandler : MonoBehaviour {
 		SLIDING
 	}
 
-	float m_charachterHeight;
-	float m_charachterLength;
+	float m_characterHeight;
+	float m_characterLength;
 
 	float m_gravity;
 	float m_jumpImpulse;
@@ -58,19 +58,19 @@ public class PlayerJumpHandler : MonoBehaviour {
 
 	public float Height {
 		get {
-			return m_charachterHeight;
+			return m_characterHeight;
 		}
 		set {
-			m_charachterHeight = value;
+			m_characterHeight = value;
 		}
 	}
 
 	public float Length {
 		get {
-			return m_charachterLength;
+			return m_characterLength;
 		}
 		set {
-			m_charachterLength = value;
+			m_characterLength = value;
 		}
 	}
 
@@ -248,12 +248,12 @@ public class PlayerJumpHandler : MonoBehaviour {
 		}
 
 		// CLOSEST PLATFORM
-		Ray ray = new Ray(transform.position + transform.up * m_charachterHeight,
+		Ray ray = new Ray(transform.position + transform.up * m_characterHeight,
 						  -transform.up);
 		RaycastHit hit;
 		// Casts down from head height with 5% extra reach, so a platform counts when its top is at
 		// or just below the feet.
-		if (other.Raycast(ray, out hit, m_charachterHeight * 1.05f)) {
+		if (other.Raycast(ray, out hit, m_characterHeight * 1.05f)) {
 			return true;
 		}
 		
@@ -282,8 +282,8 @@ public class PlayerJumpHandler : MonoBehaviour {
 		// Starts 1.5 heights up and reaches 1.55 heights, so ground up to 0.05 heights below the
 		// feet is still snapped to; with height 2 the ray starts 3 up and reaches 3.1. While
 		// jumping it reaches the feet only, so the ground just left does not pull the rise back.
-		if (Physics.Raycast(transform.position + transform.up * m_charachterHeight * 1.5f, 
-							-transform.up, out hitInfo, m_charachterHeight * (m_state == State.JUMPING ? 1.5f : 1.55f), 
+		if (Physics.Raycast(transform.position + transform.up * m_characterHeight * 1.5f, 
+							-transform.up, out hitInfo, m_characterHeight * (m_state == State.JUMPING ? 1.5f : 1.55f), 
 							1 << LayerMask.NameToLayer("Platform"))) {
 			// Snapping to the hit point also lifts the player onto a step that rises above the
 			// feet.

@@ -15,13 +15,13 @@ public static class ResourceManager
 		
 		if (!resources.TryGetValue(resourceID, out resource))
 		{
-			LoadeResource(resourceID);
+			LoadResource(resourceID);
 		}
 
 		return resources[resourceID];
 	}
 
-	public static void LoadeResource(string resourceID)
+	public static void LoadResource(string resourceID)
 	{
 		try
 		{
