@@ -56,15 +56,15 @@ public class History {
 
         Vector3 deltaP = Vector3.zero;
         Vector3 pos = Vector3.zero;
-        bool firstPosAcquired = true;
+        bool isFirstSample = true;
 
         // Walks backwards from the newest sample. It stops at an unwritten slot, at a sample older
         // than period, or on reaching m_index, so at most size - 1 samples are read.
         int i = (m_index + m_size - 1) % m_size;
         while (m_elements[i].timestamp < float.PositiveInfinity && i != m_index && m_elements[i].timestamp >= timestamp) {
-            if (firstPosAcquired) {
+            if (isFirstSample) {
                 deltaP = Vector3.zero;
-                firstPosAcquired = false;
+                isFirstSample = false;
             } else {
                 // i moves to older samples, so each delta is older minus newer. For positions 0,
                 // 1, 3 (oldest first) the sum is -3.
@@ -88,13 +88,13 @@ public class History {
 
         Vector3 deltaP = Vector3.zero;
         Vector3 pos = Vector3.zero;
-        bool firstPosAcquired = true;
+        bool isFirstSample = true;
 
         int i = (m_index + m_size - 1) % m_size;
         while (m_elements[i].timestamp < float.PositiveInfinity && i != m_index && m_elements[i].timestamp >= timestamp) {
-            if (firstPosAcquired) {
+            if (isFirstSample) {
                 deltaP = Vector3.zero;
-                firstPosAcquired = false;
+                isFirstSample = false;
             } else {
                 deltaP = m_elements[i].data - pos;
             }

@@ -103,7 +103,7 @@ public class OSF : MonoBehaviour
                     }
                     else if (m_attach != null)
                     {
-                        transform.localPosition = ConvertWolrdToUI(m_attach.position);
+                        transform.localPosition = ConvertWorldToUI(m_attach.position);
                         transform.rotation = m_attach.rotation;
                     }
                     break;
@@ -155,7 +155,7 @@ public class OSF : MonoBehaviour
         // The camera is set before the conversion because Play would set it only after the
         // position is converted.
         m_gameCamera = Camera.main;
-        Play(ConvertWolrdToUI(pos), rotationAngle, attach, text);
+        Play(ConvertWorldToUI(pos), rotationAngle, attach, text);
     }
 
     public void Stop()
@@ -166,7 +166,7 @@ public class OSF : MonoBehaviour
         }
     }
 
-    private Vector3 ConvertWolrdToUI(Vector3 worldPos)
+    private Vector3 ConvertWorldToUI(Vector3 worldPos)
     {
         Vector3 convertedPos = m_gameCamera.WorldToScreenPoint(worldPos);
         convertedPos = m_uiCamera.ScreenToWorldPoint(convertedPos);

@@ -42,10 +42,10 @@ public class PopupBase
         // An empty path gives an empty container, and no buttons are wired.
         if (prefabPath != string.Empty)
         {
-            GameObject SelectMenuPrefab = Object.Instantiate(Resources.Load(prefabPath) as GameObject) as GameObject;
-            SelectMenuPrefab.transform.parent = m_container.transform;
-            SelectMenuPrefab.transform.localPosition = Vector3.zero;
-            SelectMenuPrefab.transform.localScale = Vector3.one;
+            GameObject popupInstance = Object.Instantiate(Resources.Load(prefabPath) as GameObject) as GameObject;
+            popupInstance.transform.parent = m_container.transform;
+            popupInstance.transform.localPosition = Vector3.zero;
+            popupInstance.transform.localScale = Vector3.one;
 
             RegisterButtons();
         }

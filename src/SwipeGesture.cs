@@ -116,14 +116,14 @@ public class SwipeGesture : MonoBehaviour
         float fVelocity = Mathf.Abs((((vector3History.x + vector3History.y) / 2f) / m_time));
         if (fVelocity >= this.m_minVelocity)
         {
-            Vector2 vector2_1 = new Vector2(Mathf.Abs((float)(vector3History.x / m_runTimeDPI)), Mathf.Abs((float)(vector3History.y / m_runTimeDPI)));
+            Vector2 distance = new Vector2(Mathf.Abs((float)(vector3History.x / m_runTimeDPI)), Mathf.Abs((float)(vector3History.y / m_runTimeDPI)));
             // Either axis within range is enough; the angle check then picks the direction.
-            if ((vector2_1.x >= m_minDistance && vector2_1.x <= m_maxDistance) || (vector2_1.y >= m_minDistance && vector2_1.y <= m_maxDistance))
+            if ((distance.x >= m_minDistance && distance.x <= m_maxDistance) || (distance.y >= m_minDistance && distance.y <= m_maxDistance))
             {
-                Vector2 vector2_2 = new Vector2(vector3History.normalized.x, vector3History.normalized.y) * -1f;
+                Vector2 direction = new Vector2(vector3History.normalized.x, vector3History.normalized.y) * -1f;
                 // Negating and adding 180 puts the angle in 0 to 360 degrees, so a rightward swipe
                 // is near 0 or 360.
-                float fAngle = ((Mathf.Atan2(vector2_2.y, vector2_2.x) * Mathf.Rad2Deg) + 180f);
+                float fAngle = ((Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg) + 180f);
 
                 if (m_loopPoint)
                 {
