@@ -233,8 +233,7 @@ public class AudioManager : MonoBehaviour {
 		CrossFade("BGM_Game");
     }
     private void HandleLevelOutroStarted(Level level) {
-        LevelConclusion conc = level.Conclusion;
-        switch (conc) {
+        switch (level.Conclusion) {
             case LevelConclusion.CRASH: {
                 // Fade out in longer if the level crashed (BGM only; game continues playing in return)
                 FadeOut(CRASH_FADEOUT_DURATION);

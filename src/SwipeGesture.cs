@@ -116,12 +116,12 @@ public class SwipeGesture : MonoBehaviour
         float fVelocity = Mathf.Abs((((vector3History.x + vector3History.y) / 2f) / m_time));
         if (fVelocity >= this.m_minVelocity)
         {
-            Vector2 distance = new Vector2(Mathf.Abs((float)(vector3History.x / m_runTimeDPI)), Mathf.Abs((float)(vector3History.y / m_runTimeDPI)));
+            Vector2 distance = new Vector2(Mathf.Abs(vector3History.x / m_runTimeDPI), Mathf.Abs(vector3History.y / m_runTimeDPI));
             // Either axis within range is enough; the angle check then picks the direction.
             if ((distance.x >= m_minDistance && distance.x <= m_maxDistance) || (distance.y >= m_minDistance && distance.y <= m_maxDistance))
             {
                 Vector2 direction = new Vector2(vector3History.normalized.x, vector3History.normalized.y) * -1f;
-                // Negating and adding 180 puts the angle in 0 to 360 degrees, so a rightward swipe
+                // Negating and adding 180 puts the angle in 0 to 360 degrees, so a leftward swipe
                 // is near 0 or 360.
                 float fAngle = ((Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg) + 180f);
 
@@ -205,7 +205,7 @@ public class SwipeGesture : MonoBehaviour
     {
         if (Input.touchCount > 0)
         {
-            return (Vector2)Input.touches[0].position;
+            return Input.touches[0].position;
         }
 
         if (Input.GetMouseButton(0))

@@ -175,7 +175,7 @@ public class TapGesture : MonoBehaviour
     {
         if (Input.touchCount > 0)
         {
-            return (Vector2)Input.touches[0].position;
+            return Input.touches[0].position;
         }
 
         if (Input.GetMouseButton(0))
