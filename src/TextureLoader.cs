@@ -9,7 +9,7 @@ public class TextureLoader : MonoBehaviour {
     private const string HIGH_PATH = "Textures/High/";
     private const int HIGH_MEMORY_REQ = 700; // Minimum for high res (700MB)
     /// <summary>
-    /// Medium profile threshold for iOS; this constant is not read in the code shown.
+    /// Medium profile threshold for iOS; nothing reads it.
     /// </summary>
     private const int MEDIUM_MEMORY_REQ_IOS = 400;
     private const int MEDIUM_MEMORY_REQ = 512; // Minimum for medium res (512)
